@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using PathologicalGames;
 using RalraRix.Data;
-using SlimeTools;
 
 /// <summary>
 /// Circles the player instead of chasing, and each frame gives a temporary speed boost to every

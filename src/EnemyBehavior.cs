@@ -2,7 +2,6 @@ using UnityEngine;
 using PathologicalGames;
 using BranoRix.Utilities;
 using RalraRix.Data;
-using SlimeTools;
 
 /// <summary>
 /// Base enemy: beaten once it is trapped in a bubble, and a bubble touching the player is absorbed

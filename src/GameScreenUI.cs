@@ -1,4 +1,5 @@
 using Backend;
+using BranoRix.Utilities;
 using RalraRix.Data;
 using RalraRix.UI;
 using System;

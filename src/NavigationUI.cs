@@ -5,6 +5,7 @@ using System.Globalization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using BranoRix.Utilities;
+using RalraRix.Data;
 using UnityEngine.UI;
 using Backend;
 

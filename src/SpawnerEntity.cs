@@ -45,7 +45,7 @@ public class SpawnerEntity : MonoBehaviour
     }
   }
 
-  private void OnDeSpawned()
+  private void OnDespawned()
   {
     aliveTimer.Reset();
 

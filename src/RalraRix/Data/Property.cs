@@ -1,0 +1,10 @@
+namespace RalraRix.Data
+{
+    /// <summary>
+    /// One named value of a PropertyMap.
+    /// </summary>
+    public class Property
+    {
+        public object Value { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>
+/// An event of a TimeTracker.
+/// </summary>
+public class TimeEventArgs : EventArgs
+{
+    public TimeEventType eventType;
+}

@@ -1,0 +1,20 @@
+// Plain stand-in for the Unity engine: the ray.
+namespace UnityEngine
+{
+    /// <summary>A half-line from origin along a unit direction.</summary>
+    public struct Ray
+    {
+        Vector3 m_Origin;
+        Vector3 m_Direction;
+
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            m_Origin = origin;
+            m_Direction = direction.normalized;
+        }
+
+        public Vector3 origin { get { return m_Origin; } }
+
+        public Vector3 direction { get { return m_Direction; } }
+    }
+}
