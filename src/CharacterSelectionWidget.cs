@@ -23,6 +23,7 @@ public class CharacterSelectionWidget : MonoBehaviour
             CharacterSlot slot = slotObj.GetComponent<CharacterSlot>();
             slot.parent = this;
             slot.SetCharacter(row);
+            slotObj.name = slot.ID;
             slotObj.GetComponent<Button>().onClick.AddListener(slot.OnPress);
             _slots.Add(slot);
         }

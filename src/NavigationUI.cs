@@ -142,7 +142,7 @@ public class NavigationUI : MonoBehaviour, IObserver<GameEventArgs>
 
     _LeaderBoard = InstantiateWindow("LeaderBoardWindow");
     // Closing the leaderboard returns to the state that was active before it opened.
-    _LeaderBoard.OpenCloseEvent = val => { if (!val) ChangeState(previous); };
+    _LeaderBoard.OpenCloseEvent = val => { if (!val && current == NavigationState.LeaderBoard) ChangeState(previous); };
     
     // Registers for BLOBCOUNT_UPDATE events; OnDestroy detaches again so the manager holds no dead
     // reference.

@@ -31,6 +31,9 @@ public class PlaySoundOnCollision : MonoBehaviour {
             // running.
             if (!_delay.Started() || _delay.Ticked()) { // play only if the delay time has ended
                 _delay.Start(_soundDelayMS); // (re)start timer
+                if (_soundEffects.Count > 0) {
+                    SoundManager.instance.Play3dClipOnce(_soundEffects[Random.Range(0, _soundEffects.Count)], this.gameObject);
+                }
             }
 
         }

@@ -33,6 +33,8 @@ public class UnitHUD : MonoBehaviour
 			return;
 		}
 		mTrans = transform;
+		mGameCam = Camera.main;
+		mUICam = GetComponentInParent<Camera>() ?? mGameCam;
 	}
 
 	/// <summary>

@@ -123,6 +123,7 @@ public class WaveGenerator
                     d.Level = Math.Min(1, (int)generation / 10);
                     d.SpawnAngle = 0;
                     d.Distance = 25f;
+                    d.isBoss = true;
 
                     retList.Add(d);
                     // The boss cost can take difficulty below zero, which leaves no budget for the
@@ -280,7 +281,7 @@ public class WaveGenerator
         d.Level = 1 + (int)generation / 10;
         //Map from enum to enemy id...
         d.EnemyID = TypeToId(e);
-        d.SpawnAngle = (float)twister.NextUInt32(0, 360);
+        d.SpawnAngle = (float)twister.NextUInt32(0, 359);
 
         //Randomize distance based on enemy type...
         if (e == Enemies.Long || e == Enemies.ReallyLong || e == Enemies.ReallyReallyLong)

@@ -58,6 +58,7 @@ namespace Backend
       }else{
          server        = "192.168.1.216:8080";
       }
+      server        = Environment.GetEnvironmentVariable("DATATRANSFER_SERVER") ?? server;
       
       enc_pw        = "ENC_PASSWORD_PLACEHOLDER";
       iv            = "IV_PLACEHOLDER";

@@ -112,14 +112,19 @@ namespace UnityEngine
     public class WWW : YieldInstruction
     {
         static readonly HttpClient Client = new HttpClient();
+        static int s_InFlight;
         volatile bool m_Done;
         string m_Text = "";
         string m_Error;
 
         public WWW(string url, WWWForm form)
         {
+            System.Threading.Interlocked.Increment(ref s_InFlight);
             Post(url, form);
         }
+
+        /// <summary>Stand-in API: the requests still waiting for their answer (the host steps frames until none is).</summary>
+        public static int inFlight { get { return s_InFlight; } }
 
         async void Post(string url, WWWForm form)
         {
@@ -137,6 +142,7 @@ namespace UnityEngine
                 m_Error = e.Message;
             }
             m_Done = true;
+            System.Threading.Interlocked.Decrement(ref s_InFlight);
         }
 
         internal bool isDone { get { return m_Done; } }

@@ -72,6 +72,7 @@ namespace RalraRix.Data
 
         public void Init(float energy)
         {
+            _energy = energy;
         }
 
         #endregion

@@ -90,7 +90,7 @@ namespace BranoRix.Animations.IK {
 			if(!Mathf.Approximately(aCurStep, 1.0f))
 			{
 				float angCurStep = Mathf.Acos( aCurStep ) * Mathf.Rad2Deg;
-				float signo = Vector3.Dot(rotAxis, Vector3.Cross(p2,rotAxis));
+				float signo = Vector3.Dot(rotAxis, Vector3.Cross(p1,p2));
 				// Positive angle (rot left) or negative angle (rot right)
 				angCurStep *= (signo > 0.0f) ? 1.0f : -1.0f;
 				

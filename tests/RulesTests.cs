@@ -1,0 +1,217 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using BranoRix.Utilities;
+using RalraRix.Data;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Issue 3: the rules the game's new classes carry, through the game's own classes.
+/// </summary>
+public class RulesTests : GameTestBase
+{
+    class Observer : IObserver<GameEventArgs>
+    {
+        public List<GameEvents> Events = new List<GameEvents>();
+        public void HandleEvent(object sender, GameEventArgs e) { Events.Add(e.eventType); }
+    }
+
+    [Fact]
+    public void PlayerDataSurvivesASaveAndAFreshLoad()
+    {
+        DateTime stamp = new DateTime(2024, 5, 1, 12, 30, 15, DateTimeKind.Local);
+        Assert.False(SlimeTools.PlayerData.Properties.ContainsKey("PlayerName"));
+        Assert.Equal("Blobsy", SlimeTools.GM.SelectedCharacter);
+        SlimeTools.PlayerData.Properties["PlayerName"].Value = "Blob Master";
+        SlimeTools.PlayerData.Properties["Ad_Count"].Value = 2;
+        SlimeTools.PlayerData.Properties["Ad_TimeStamp"].Value = stamp;
+        SlimeTools.GM.Unlocks["Gunner"] = true;
+        SlimeTools.GM.TutorialFlags["Tutorial_1"] = true;
+        SlimeTools.GM.AddBlobsies(1234);
+        SlimeTools.GM.SetCharacter("Gunner");
+        SlimeTools.PlayerData.Save();
+
+        ResetServices();
+        PropertyMap saved = SlimeTools.PlayerData.Properties;
+        Assert.Equal("Blob Master", (string)saved["PlayerName"].Value);
+        Assert.Equal(2, saved.GetProperty<int>("Ad_Count"));
+        Assert.Equal(stamp, saved.GetProperty<DateTime>("Ad_TimeStamp"));
+        Assert.True(SlimeTools.GM.Unlocks.fields.ContainsKey("Blobsy"));
+        Assert.True(SlimeTools.GM.Unlocks.fields.ContainsKey("Gunner"));
+        Assert.False(SlimeTools.GM.Unlocks.fields.ContainsKey("Charger"));
+        Assert.True(SlimeTools.GM.TutorialFlags.fields.ContainsKey("Tutorial_1"));
+        Assert.Equal(1234, SlimeTools.GM.Blobsies);
+        Assert.Equal("Gunner", SlimeTools.GM.SelectedCharacter);
+    }
+
+    [Fact]
+    public void BlobsAreConsumedOrRefusedAndObserversHearOfIt()
+    {
+        Observer observer = new Observer();
+        SlimeTools.GM.Attach(observer);
+        SlimeTools.GM.AddBlobsies(30);
+        Assert.False(SlimeTools.GM.ConsumeBlobsies(50));
+        Assert.Equal(30, SlimeTools.GM.Blobsies);
+        Assert.Single(observer.Events);
+
+        SlimeTools.GM.AddBlobsies(40);
+        Assert.True(SlimeTools.GM.ConsumeBlobsies(50));
+        Assert.Equal(20, SlimeTools.GM.Blobsies);
+        Assert.Equal(new[] { GameEvents.BLOBCOUNT_UPDATE, GameEvents.BLOBCOUNT_UPDATE, GameEvents.BLOBCOUNT_UPDATE }, observer.Events);
+
+        SlimeTools.GM.Detach(observer);
+        SlimeTools.GM.AddBlobsies(1);
+        Assert.Equal(3, observer.Events.Count);
+    }
+
+    [Fact]
+    public void UnknownRowsGiveEmptyMapsAndNoEnemy()
+    {
+        Assert.Equal("Blobsy", SlimeTools.DataTool["Characters", "Blobsy"].GetProperty<string>("ID"));
+        PropertyMap character = SlimeTools.DataTool["Characters", "Nobody"];
+        Assert.NotNull(character);
+        Assert.Null(character.GetProperty<string>("EditorID"));
+        Assert.Empty(SlimeTools.DataTool["NoSuchTable"].Data);
+
+        PropertyMap enemy = SlimeTools.DataTool["EnemyData", "Nobody"];
+        Assert.Null(SlimeTools.IM.SpawnEnemy(enemy, Vector3.zero));
+        Assert.Null(UnityEngine.Object.FindObjectOfType<EnemyBehavior>());
+    }
+
+    [Fact]
+    public void TimerRunsOutInMillisecondsAndStaysOut()
+    {
+        Timer timer = new Timer();
+        Assert.False(timer.Started());
+        Assert.False(timer.Tick(10f));
+
+        timer.Start(500f);
+        Assert.False(timer.Tick(0.2f));
+        Assert.False(timer.Ticked());
+        Assert.True(timer.Tick(0.3f));
+        Assert.True(timer.Tick(0f));
+        Assert.True(timer.Ticked());
+        Assert.True(timer.Started());
+
+        timer.Start(500f);
+        Assert.False(timer.Ticked());
+        Assert.True(timer.Tick(1000f));
+
+        timer.Reset();
+        Assert.False(timer.Started());
+        Assert.False(timer.Tick(1f));
+
+        timer.Start(0f);
+        Assert.True(timer.Tick(0f));
+    }
+
+    // The hex map as a scene holds it: a collider, a Container child and the tile prefabs set in the Inspector.
+    static HexTileMap BuildMap()
+    {
+        GameObject go = new GameObject("HexMap");
+        go.AddComponent<BoxCollider>();
+        new GameObject("Container").transform.SetParent(go.transform, false);
+        HexTileMap map = go.AddComponent<HexTileMap>();
+        map.HexPrefab = new GameObject("Hex");
+        map.HexStartPrefab = new GameObject("HexStart");
+        map.HexBossPrefab = new GameObject("HexBoss");
+        map.HexVisitedPrefab = new GameObject("HexVisited");
+        map.HexTreasurePrefab = new GameObject("HexTreasure");
+        map.HexOpenPrefab = new GameObject("HexOpen");
+        Engine.Step();
+        return map;
+    }
+
+    string MapFile { get { return Path.Combine(SaveFolder, "Tutorial.map"); } }
+
+    HexMapData SavedMap()
+    {
+        return (HexMapData)new DAO().LoadJSONObject(MapFile);
+    }
+
+    static HexNode Node(int x, int z, HexNode.Type type, string target = null, bool cleared = false)
+    {
+        return new HexNode { Point = new HexPoint(x, z), TileType = type, TargetMapName = target, Cleared = cleared };
+    }
+
+    void SaveMap(params HexNode[] nodes)
+    {
+        HexMapData data = new HexMapData();
+        data.MapName = "Tutorial";
+        data.SerializedMapData.AddRange(nodes);
+        Assert.True(new DAO().SaveObjectToJSON(MapFile, data));
+    }
+
+    // Presses the screen point over a world point, with a camera looking straight down at the map.
+    static bool Press(HexTileMap map, float x, float z)
+    {
+        Vector3 viewport = Camera.main.WorldToViewportPoint(new Vector3(x, 0f, z));
+        return map.OnPressed(new Vector3(viewport.x * Screen.width, viewport.y * Screen.height, 0f));
+    }
+
+    static Vector3 TileCentre(int q, int r)
+    {
+        return new Vector3(0.5f * Mathf.Sqrt(3) * (q + r / 2f), 0f, -0.75f * r);
+    }
+
+    [Fact]
+    public void HexMapBuildsTheTutorialSavesItAndMapsPresses()
+    {
+        GameObject cam = new GameObject("Camera");
+        cam.AddComponent<Camera>();
+        cam.tag = "MainCamera";
+        cam.transform.position = new Vector3(2f, 20f, -1f);
+        cam.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+
+        HexTileMap map = BuildMap();
+        Assert.Equal(21, SavedMap().SerializedMapData.Count);
+        Assert.Equal(10, map.transform.GetChild(0).childCount);
+
+        HexNode pressed = null;
+        int empty = 0;
+        map.OnTilePressedEvent = n => pressed = n;
+        map.OnEmptyPressedEvent = () => empty++;
+        Vector3 t1 = TileCentre(0, 1);
+        Assert.True(Press(map, t1.x, t1.z));
+        Assert.Equal("Tutorial1", pressed.TargetMapName);
+        Assert.Equal("HexOpen(Clone)", pressed.Graphic.name);
+        Vector3 boss = TileCentre(5, 1);
+        Assert.True(Press(map, boss.x, boss.z));
+        Assert.Equal(HexNode.Type.Boss, pressed.TileType);
+        Assert.Equal("HexBoss(Clone)", pressed.Graphic.name);
+        Assert.True(Press(map, 4f, -4f));
+        Assert.False(Press(map, 30f, 30f));
+        Assert.Equal(2, empty);
+
+        // A valid save is loaded as it is: the cleared tile is visited, its neighbour open.
+        SaveMap(Node(0, 0, HexNode.Type.Start), Node(1, 0, HexNode.Type.Passable, "A", true),
+            Node(2, 0, HexNode.Type.Passable, "B"), Node(3, 0, HexNode.Type.Boss, "TutorialBoss"));
+        map = BuildMap();
+        map.OnTilePressedEvent = n => pressed = n;
+        Vector3 b = TileCentre(2, 0);
+        Assert.True(Press(map, b.x, b.z));
+        Assert.Equal("B", pressed.TargetMapName);
+        Assert.Equal("HexOpen(Clone)", pressed.Graphic.name);
+        Vector3 a = TileCentre(1, 0);
+        Press(map, a.x, a.z);
+        Assert.Equal("HexVisited(Clone)", pressed.Graphic.name);
+        Assert.Equal(4, SavedMap().SerializedMapData.Count);
+
+        // Saves that are empty, not a map, repeat a point, lack Start or Boss, or are disconnected: the tutorial again.
+        List<Action> bad = new List<Action> {
+            () => SaveMap(),
+            () => File.WriteAllText(MapFile, "not a map"),
+            () => SaveMap(Node(0, 0, HexNode.Type.Start), Node(1, 0, HexNode.Type.Boss), Node(1, 0, HexNode.Type.Passable)),
+            () => SaveMap(Node(0, 0, HexNode.Type.Start), Node(1, 0, HexNode.Type.Passable)),
+            () => SaveMap(Node(0, 0, HexNode.Type.Passable), Node(1, 0, HexNode.Type.Boss)),
+            () => SaveMap(Node(0, 0, HexNode.Type.Start), Node(1, 0, HexNode.Type.Passable), Node(5, 0, HexNode.Type.Boss)),
+        };
+        foreach (Action save in bad)
+        {
+            save();
+            BuildMap();
+            Assert.Equal(21, SavedMap().SerializedMapData.Count);
+        }
+    }
+}
