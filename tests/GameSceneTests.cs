@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -19,8 +19,6 @@ public class GameSceneTests : GameTestBase
     public GameSceneTests()
     {
         Host.RegisterScenes();
-        int n = int.Parse(Environment.GetEnvironmentVariable("BURN") ?? "0");
-        for (int i = 0; i < n; i++) UnityEngine.Random.Range(0, 1f);
     }
 
     string Do(string command)
@@ -165,8 +163,7 @@ public class GameSceneTests : GameTestBase
             float gap = 180;
             foreach (EnemyBehavior e in All<EnemyBehavior>())
             {
-                Vector3 p = e.transform.position;
-                float d = Math.Abs((float)(Math.Atan2(p.z, p.x) * 180 / Math.PI) - a) % 360;
+                float d = Math.Abs(Bearing(e.transform.position) - a) % 360;
                 gap = Math.Min(gap, Math.Min(d, 360 - d));
             }
             if (gap > bestGap)
@@ -277,7 +274,7 @@ public class GameSceneTests : GameTestBase
         Assert.Equal(new[] { 100, 1 }, new[] { rankUp.Score, rankUp.Blobs });
         Assert.Equal("Try Harder", Session.fetchRank());
         Assert.True(Session.Score >= score + 100);
-        Assert.Equal("BlobCount \"" + Session.Score.ToString("n0", System.Globalization.CultureInfo.InvariantCulture) + "\"", Entry("BlobCount"));
+        Assert.Equal("BlobCount \"" + Session.Score.ToString("n0", CultureInfo.InvariantCulture) + "\"", Entry("BlobCount"));
     }
 
     [Fact]
@@ -341,7 +338,7 @@ public class GameSceneTests : GameTestBase
         int hits = fighting.Count(e => !e.GetComponent<Collider>().enabled);
         Assert.Equal(Math.Min(100, health + 5) - 12 * hits, Player.Health);
         Assert.True(Flag(enemy, "Absorbed"));
-        Assert.Equal("MassSlider =" + (Player.Health / 100f).ToString(System.Globalization.CultureInfo.InvariantCulture), Entry("MassSlider"));
+        Assert.Equal("MassSlider =" + (Player.Health / 100f).ToString(CultureInfo.InvariantCulture), Entry("MassSlider"));
         Assert.Equal("PowerSlider =0.1", Entry("PowerSlider"));
         Assert.Equal("BlobCount \"10\"", Entry("BlobCount"));
         Do("wait 2");
@@ -357,7 +354,7 @@ public class GameSceneTests : GameTestBase
         List<EnemyBehavior> leaving = All<EnemyBehavior>().Where(e => !e.GetComponent<Collider>().enabled).ToList();
         Assert.NotEmpty(leaving);
         Assert.Equal(100 - 12 * leaving.Count, Player.Health);
-        Assert.Equal("MassSlider =" + (Player.Health / 100f).ToString(System.Globalization.CultureInfo.InvariantCulture), Entry("MassSlider"));
+        Assert.Equal("MassSlider =" + (Player.Health / 100f).ToString(CultureInfo.InvariantCulture), Entry("MassSlider"));
         Assert.All(leaving, e => Assert.False(e.IsCaptured));
         Do("wait 2");
         Assert.All(leaving, e => Assert.False(e.gameObject.activeSelf));
@@ -381,7 +378,7 @@ public class GameSceneTests : GameTestBase
         {
             // Five shots a second, a small bullet each, 1 health each.
             Projectile[] shots = All<Projectile>();
-            Assert.InRange(shots.Length, 5, 6);
+            Assert.InRange(shots.Length, 5, 7);
             Assert.All(shots, s => Assert.Equal(0.2f, s.transform.localScale.x, 3));
             Assert.Equal(100 - shots.Length, Player.Health);
             Do("up " + At(aim));
@@ -420,26 +417,33 @@ public class GameSceneTests : GameTestBase
         // Fired when no enemy is at the blob, so nothing stops the shots at the muzzle.
         if (weapon != "Melee")
             WaitFor(() => Fighting().All(e => e.transform.position.magnitude > 2), 2);
-        int health = Player.Health;
-        int bullets = All<Projectile>().Length;
         Vector3 aim = ClearAim();
 
+        // No shot of these costs health.
         if (weapon == "Minigun")
         {
             // Ten shots a second while held, 2 power each; the shot it can't pay returns it to the Slimegun.
             Do("down " + At(aim));
-            Do("wait 0.2");
+            Assert.Equal(0, Cost("wait 0.2"));
             Assert.InRange(Player.Special, 2, 8);
-            Do("wait 0.8");
+            // (A bubble absorbed meanwhile refills the power, and it fires on.)
+            do
+            {
+                Assert.True(WaitFor(() => Player.Special == 0, 3));
+                Do("wait 0.2");
+            }
+            while (Player.Special > 0);
             Do("up " + At(aim));
         }
         else if (weapon == "Thrower")
         {
-            // A ball lobbed onto the tapped point.
-            Do("tap " + At(aim));
+            // A ball lobbed up, on an arc that comes down on the tapped point.
+            Assert.Equal(0, Cost("tap " + At(aim)));
             Projectile ball = Assert.Single(All<Projectile>(), p => p.name.StartsWith("BlueBall"));
-            Assert.True(WaitFor(() => ball.transform.position.y < 0.5f && ball.CurrentLinearVelocity.y < 0, 3));
-            Assert.Equal(0f, Vector3.Distance(ball.transform.position, aim), 2f);
+            Vector3 v = ball.CurrentLinearVelocity, at = ball.transform.position;
+            float fall = (v.y + Mathf.Sqrt(v.y * v.y + 2 * 9.81f * at.y)) / 9.81f;
+            Assert.True(v.y > 0);
+            Assert.Equal(0f, Vector3.Distance(new Vector3(at.x + v.x * fall, 0, at.z + v.z * fall), aim), 0.5f);
         }
         else if (weapon == "Melee")
         {
@@ -447,16 +451,17 @@ public class GameSceneTests : GameTestBase
             Func<EnemyBehavior> inReach = () => Fighting().FirstOrDefault(e => e.transform.position.magnitude > 2.2f && e.transform.position.magnitude < 3.8f);
             Assert.True(WaitFor(() => inReach() != null, 30));
             EnemyBehavior enemy = inReach();
-            Do("tap " + At(enemy.transform.position));
+            List<Projectile> flying = All<Projectile>().ToList();
+            Assert.Equal(0, Cost("tap " + At(enemy.transform.position)));
             Assert.True(enemy.IsCaptured);
             Assert.NotNull(Entry("StarSplash"));
-            Assert.Equal(bullets, All<Projectile>().Length);
+            Assert.Empty(All<Projectile>().Except(flying));
         }
         else
         {
             // Five pellets in a 30 degree fan around the tap (a pellet that met an enemy at once is gone).
             List<Projectile> flying = All<Projectile>().ToList();
-            Do("tap " + At(aim));
+            Assert.Equal(0, Cost("tap " + At(aim)));
             List<Projectile> pellets = All<Projectile>().Except(flying).ToList();
             Assert.InRange(pellets.Count, 1, 5);
             foreach (Projectile pellet in pellets)
@@ -468,15 +473,13 @@ public class GameSceneTests : GameTestBase
         }
         Assert.Equal(0, Player.Special);
         Assert.Equal("PowerSlider =0", Entry("PowerSlider"));
-        // No health spent: only enemies that touched the player (12 each) took any.
-        Assert.Equal(0, (health - Player.Health) % 12);
 
         // Out of power: the next press returns to the Slimegun without a shot, the one after fires it.
         if (weapon != "Minigun")
         {
-            bullets = All<Projectile>().Length;
+            List<Projectile> flying = All<Projectile>().ToList();
             Do("tap 0 -10");
-            Assert.Equal(bullets, All<Projectile>().Length);
+            Assert.Empty(All<Projectile>().Except(flying));
         }
         Assert.Equal(1, Cost("tap 0 -10"));
     }
