@@ -93,7 +93,7 @@ public class Host
         return float.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>Steps the seconds of frames, then on while an HTTP answer is still on its way (up to 5 s).</summary>
+    /// <summary>Steps the seconds of frames; an HTTP answer still on its way is waited for (up to 5 s), then one frame takes it in.</summary>
     private static string Wait(float seconds)
     {
         Engine.Run(seconds, Frame);
@@ -101,7 +101,6 @@ public class Host
         for (int i = 0; i < 500 && WWW.inFlight > 0; i++)
         {
             Thread.Sleep(10);
-            Engine.Step(Frame);
             waited = true;
         }
         if (waited)
