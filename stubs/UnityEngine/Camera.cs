@@ -37,11 +37,11 @@ namespace UnityEngine
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
             Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            Vector3 unit = ViewportToLocal(1f, 1f, local.z) - ViewportToLocal(0f, 0f, local.z);
             if (Math.Abs(local.z) < 1e-6f)
             {
                 return new Vector3(0.5f, 0.5f, local.z);
             }
+            Vector3 unit = ViewportToLocal(1f, 1f, local.z) - ViewportToLocal(0f, 0f, local.z);
             return new Vector3(0.5f + local.x / unit.x, 0.5f + local.y / unit.y, local.z);
         }
 

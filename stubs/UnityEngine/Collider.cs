@@ -41,12 +41,7 @@ namespace UnityEngine
         internal Bounds WorldBounds(Vector3 localCenter, Vector3 localSize)
         {
             Transform t = transform;
-            Vector3 scale = Vector3.one;
-            for (Transform p = t; p != null; p = p.parent)
-            {
-                Vector3 s = p.localScale;
-                scale = new Vector3(scale.x * s.x, scale.y * s.y, scale.z * s.z);
-            }
+            Vector3 scale = t.lossyScale;
             Quaternion rotation = t.rotation;
             Vector3 center = t.position + rotation * new Vector3(localCenter.x * scale.x, localCenter.y * scale.y, localCenter.z * scale.z);
             Vector3 e = new Vector3(Math.Abs(localSize.x * scale.x), Math.Abs(localSize.y * scale.y), Math.Abs(localSize.z * scale.z)) * 0.5f;

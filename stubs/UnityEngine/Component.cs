@@ -112,7 +112,7 @@ namespace UnityEngine
                 awoken = true;
                 Engine.Send(this, "Awake", null);
             }
-            bool live = !destroyed && gameObjectField.isLive;
+            bool live = gameObjectField.isLive;
             if (live && enabledField && !onEnableCalled)
             {
                 onEnableCalled = true;

@@ -52,7 +52,6 @@ namespace UnityEngine
         /// </summary>
         public static void Step(float dt = 1f / 60f)
         {
-            Time.unscaledDeltaTime = dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.unscaledTimeAsDouble += dt;
             Time.timeAsDouble += Time.deltaTime;
@@ -117,7 +116,6 @@ namespace UnityEngine
             Time.timeAsDouble = 0;
             Time.unscaledTimeAsDouble = 0;
             Time.deltaTime = 0f;
-            Time.unscaledDeltaTime = 0f;
             Time.timeScale = 1f;
             Time.fixedDeltaTime = 0.02f;
             Time.frameCount = 0;

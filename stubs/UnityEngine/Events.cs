@@ -86,19 +86,6 @@ namespace UnityEngine.Events
             (m_Calls = m_Calls ?? new List<UnityAction>()).Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            if (m_Calls != null)
-            {
-                m_Calls.Remove(call);
-            }
-        }
-
-        public void RemoveAllListeners()
-        {
-            m_Calls = null;
-        }
-
         public void Invoke()
         {
             InvokePersistent(null, null);
@@ -122,19 +109,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             (m_Calls = m_Calls ?? new List<UnityAction<T0>>()).Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            if (m_Calls != null)
-            {
-                m_Calls.Remove(call);
-            }
-        }
-
-        public void RemoveAllListeners()
-        {
-            m_Calls = null;
         }
 
         public void Invoke(T0 arg0)

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: input, given by the host (Input.PressKey, Input.SetMousePosition).
+// Plain stand-in for the Unity engine: input, given by the host (Input.PressKey).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -27,7 +27,8 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> s_Pressed = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
 
-        public static Vector3 mousePosition { get; private set; }
+        /// <summary>The host moves no mouse: the pointer reaches the scene through the event system.</summary>
+        public static Vector3 mousePosition { get { return Vector3.zero; } }
 
         /// <summary>True during the frame after the host pressed the key.</summary>
         public static bool GetKeyDown(KeyCode key)
@@ -41,16 +42,9 @@ namespace UnityEngine
             s_Pressed.Add(key);
         }
 
-        /// <summary>Stand-in API: moves the mouse (screen pixels).</summary>
-        public static void SetMousePosition(Vector3 position)
-        {
-            mousePosition = position;
-        }
-
         /// <summary>At the start of a frame: the keys pressed since the last frame go down.</summary>
         internal static void BeginFrame()
         {
-            s_Down.Clear();
             s_Down.UnionWith(s_Pressed);
             s_Pressed.Clear();
         }
@@ -64,7 +58,6 @@ namespace UnityEngine
         {
             s_Pressed.Clear();
             s_Down.Clear();
-            mousePosition = Vector3.zero;
         }
     }
 }

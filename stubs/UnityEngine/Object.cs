@@ -293,7 +293,16 @@ namespace UnityEngine
             object mapped;
             Object o = value as Object;
             if ((object)o != null)
-                return map.TryGetValue(o, out mapped) ? mapped : o;
+            {
+                if (map.TryGetValue(o, out mapped))
+                    return mapped;
+                if (!(o is StateMachineBehaviour))
+                    return o;
+                // Each Animator owns its state machine behaviours: a copy gets new ones, with their serialized fields.
+                object behaviour = map[o] = Activator.CreateInstance(o.GetType(), true);
+                CopyObjectFields(o, behaviour, map);
+                return behaviour;
+            }
             Type type = value.GetType();
             if (type.IsPrimitive || type.IsEnum || value is string)
                 return value;

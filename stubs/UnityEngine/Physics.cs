@@ -1,5 +1,6 @@
 // Plain stand-in for the Unity engine: physics queries and the fixed-step move (no solver).
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
@@ -69,18 +70,9 @@ namespace UnityEngine
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
-            hitInfo = default(RaycastHit);
-            bool found = false;
-            foreach (Collider c in Live(layerMask))
-            {
-                RaycastHit hit;
-                if (c.Raycast(ray, out hit, maxDistance) && (!found || hit.distance < hitInfo.distance))
-                {
-                    hitInfo = hit;
-                    found = true;
-                }
-            }
-            return found;
+            List<RaycastHit> hits = RaycastAll(ray, maxDistance, layerMask);
+            hitInfo = hits.Count > 0 ? hits[0] : default(RaycastHit);
+            return hits.Count > 0;
         }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
@@ -114,8 +106,7 @@ namespace UnityEngine
                     hits.Add(hit);
                 }
             }
-            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
-            return hits;
+            return hits.OrderBy(h => h.distance).ToList();
         }
 
         /// <summary>

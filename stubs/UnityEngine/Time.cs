@@ -10,8 +10,6 @@ namespace UnityEngine
         /// <summary>Seconds of this frame (scaled); the fixed step's length during FixedUpdate.</summary>
         public static float deltaTime { get; internal set; }
 
-        public static float unscaledDeltaTime { get; internal set; }
-
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
         public static float timeScale { get; set; } = 1f;

@@ -35,19 +35,19 @@ namespace UnityEngine
         public Vector3 localPosition
         {
             get { return m_LocalPosition; }
-            set { m_LocalPosition = value; hasChanged = true; }
+            set { m_LocalPosition = value; }
         }
 
         public Quaternion localRotation
         {
             get { return m_LocalRotation; }
-            set { m_LocalRotation = value; hasChanged = true; }
+            set { m_LocalRotation = value; }
         }
 
         public Vector3 localScale
         {
             get { return m_LocalScale; }
-            set { m_LocalScale = value; hasChanged = true; }
+            set { m_LocalScale = value; }
         }
 
         /// <summary>Sets the local rotation from Euler angles in degrees (used by the prefab layouts).</summary>
@@ -127,7 +127,6 @@ namespace UnityEngine
                 rotation = worldRotation;
                 position = worldPosition;
             }
-            hasChanged = true;
             Engine.Activate(gameObject);
         }
 
