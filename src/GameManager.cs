@@ -1,4 +1,4 @@
-using System.Collections.Generic;
+using System;
 using RalraRix.Data;
 
 /// <summary>
@@ -9,7 +9,6 @@ using RalraRix.Data;
 public class GameManager : ISubject<GameEventArgs>
 {
     private PlayerData _data;
-    private List<IObserver<GameEventArgs>> _observers = new List<IObserver<GameEventArgs>>();
 
     public GameManager(PlayerData data)
     {
@@ -109,19 +108,19 @@ public class GameManager : ISubject<GameEventArgs>
 
     public void Attach(IObserver<GameEventArgs> observer)
     {
-        _observers.Add(observer);
+        Events += observer.HandleEvent;
     }
 
     public void Detach(IObserver<GameEventArgs> observer)
     {
-        _observers.Remove(observer);
+        Events -= observer.HandleEvent;
     }
+
+    public event EventHandler<GameEventArgs> Events;
 
     private void Notify(GameEvents eventType)
     {
-        GameEventArgs args = new GameEventArgs(eventType);
-        // A copy, so an observer may detach while it handles the event.
-        foreach (IObserver<GameEventArgs> observer in _observers.ToArray())
-            observer.HandleEvent(this, args);
+        if (Events != null)
+            Events(this, new GameEventArgs(eventType));
     }
 }

@@ -130,8 +130,7 @@ public class PlayerBehavior : ActorBehavior, ISubject<PlayerEventArgs>
 
     public void ConsumeSpecial(int amount)
     {
-        Special = Mathf.Clamp(Special - amount, 0, MaxSpecial);
-        SpecialChanged();
+        GainSpecial(-amount);
     }
 
     private void SpecialChanged()
@@ -195,9 +194,8 @@ public class PlayerBehavior : ActorBehavior, ISubject<PlayerEventArgs>
         DefaultWeapon.Reset();
         _specialWeapon.Reset();
         EquipDefaultWeapon();
-        Raise(PlayerEvents.HEALTH_UPDATE);
-        Raise(PlayerEvents.SPECIAL_UPDATE);
-        UpdateHUD();
+        HealthChanged();
+        SpecialChanged();
     }
 
     private void Raise(PlayerEvents eventType)

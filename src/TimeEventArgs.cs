@@ -5,5 +5,4 @@ using System;
 /// </summary>
 public class TimeEventArgs : EventArgs
 {
-    public TimeEventType eventType;
 }

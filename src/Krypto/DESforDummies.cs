@@ -6,9 +6,8 @@ namespace Krypto
 {
     /// <summary>
     /// Triple-DES (CBC, PKCS7, a fresh IV per message) in the backend's framing: the base64 IV is
-    /// put after the first eight characters of the base64 ciphertext. A password of 16 or 24 UTF-8
-    /// bytes is the key itself, as in DataTransfer; any other password is hashed to a 16-byte key
-    /// with MD5.
+    /// put after the first eight characters of the base64 ciphertext. The password's UTF-8 bytes
+    /// (16 or 24) are the key, as in DataTransfer.
     /// </summary>
     public class DESforDummies : IEncryption
     {
@@ -16,7 +15,7 @@ namespace Krypto
         {
             using (TripleDES tdes = TripleDES.Create())
             {
-                tdes.Key = KeyFromPassword(password);
+                tdes.Key = Encoding.UTF8.GetBytes(password);
 
                 byte[] plain = Encoding.UTF8.GetBytes(plainText);
                 byte[] cipher = tdes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length);
@@ -38,7 +37,7 @@ namespace Krypto
             {
                 using (TripleDES tdes = TripleDES.Create())
                 {
-                    tdes.Key = KeyFromPassword(password);
+                    tdes.Key = Encoding.UTF8.GetBytes(password);
                     tdes.IV = Convert.FromBase64String(cipherText.Substring(8, 12));
 
                     byte[] cipher = Convert.FromBase64String(cipherText.Substring(0, 8) + cipherText.Substring(20));
@@ -51,21 +50,6 @@ namespace Krypto
             catch (Exception)
             {
                 return false;
-            }
-        }
-
-        private static byte[] KeyFromPassword(string password)
-        {
-            byte[] key = Encoding.UTF8.GetBytes(password);
-
-            if (key.Length == 16 || key.Length == 24)
-            {
-                return key;
-            }
-
-            using (MD5 md5 = MD5.Create())
-            {
-                return md5.ComputeHash(key);
             }
         }
     }

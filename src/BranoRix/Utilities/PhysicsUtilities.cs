@@ -3,17 +3,9 @@ using UnityEngine;
 namespace BranoRix.Utilities
 {
     /// <summary>
-    /// An operation run on a Rigidbody through PhysicsUtilities.ExecutePhysicsFunctor.
-    /// </summary>
-    public abstract class PhysicsFunctor
-    {
-        public abstract void Execute(Rigidbody body);
-    }
-
-    /// <summary>
     /// Clamps a Rigidbody's speed to the maximum given with SetData, keeping its direction.
     /// </summary>
-    public class LimitVelocityFunctor : PhysicsFunctor
+    public class LimitVelocityFunctor
     {
         private float _maxVelocity;
 
@@ -22,7 +14,7 @@ namespace BranoRix.Utilities
             _maxVelocity = maxVelocity;
         }
 
-        public override void Execute(Rigidbody body)
+        public void Execute(Rigidbody body)
         {
             if (body.velocity.magnitude > _maxVelocity)
             {
@@ -44,7 +36,7 @@ namespace BranoRix.Utilities
         /// <summary>
         /// Runs the functor on the object's Rigidbody; does nothing when it has none.
         /// </summary>
-        public static void ExecutePhysicsFunctor(GameObject target, PhysicsFunctor functor)
+        public static void ExecutePhysicsFunctor(GameObject target, LimitVelocityFunctor functor)
         {
             Rigidbody body = target.GetComponent<Rigidbody>();
 
