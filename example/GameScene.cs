@@ -60,7 +60,8 @@ public static class GameScene
         session.AddComponent<GameSession>();
     }
 
-    private static GameObject Child(GameObject parent, string name)
+    /// <summary>A new object under parent.</summary>
+    internal static GameObject Child(GameObject parent, string name)
     {
         GameObject child = new GameObject(name);
         child.transform.SetParent(parent.transform, false);

@@ -93,18 +93,20 @@ public class Host
         return float.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>Steps the seconds of frames; an HTTP answer still on its way is waited for (up to 5 s), then one frame takes it in.</summary>
+    /// <summary>Steps the seconds of frames; before each, an HTTP answer still on its way is waited for (up to 5 s in all), so the next frame takes it in.</summary>
     private static string Wait(float seconds)
     {
-        Engine.Run(seconds, Frame);
         bool waited = false;
-        for (int i = 0; i < 500 && WWW.inFlight > 0; i++)
+        int budget = 500;
+        for (int frame = (int)Math.Round(seconds / Frame); frame > 0; frame--)
         {
-            Thread.Sleep(10);
-            waited = true;
-        }
-        if (waited)
+            for (; budget > 0 && WWW.inFlight > 0; budget--)
+            {
+                Thread.Sleep(10);
+                waited = true;
+            }
             Engine.Step(Frame);
+        }
         return "waited " + seconds.ToString(CultureInfo.InvariantCulture) + " s" + (waited ? " and for the server" : "");
     }
 

@@ -36,21 +36,21 @@ public static class NavigationScene
         // The menu: its first child is the window parent; the top bar and the sliding menu hold the buttons.
         GameObject menu = new GameObject("NavigationUI");
         menu.AddComponent<Canvas>();
-        Child(menu, "Windows");
-        Child(menu, "StaminaAmount").AddComponent<Text>();
-        Child(menu, "StaminaSlider").AddComponent<Slider>();
-        Child(menu, "BlobAmount").AddComponent<Text>();
-        Child(menu, "SettingsButton").AddComponent<Button>();
-        GameObject adButton = Child(menu, "AdButton");
+        GameScene.Child(menu, "Windows");
+        GameScene.Child(menu, "StaminaAmount").AddComponent<Text>();
+        GameScene.Child(menu, "StaminaSlider").AddComponent<Slider>();
+        GameScene.Child(menu, "BlobAmount").AddComponent<Text>();
+        GameScene.Child(menu, "SettingsButton").AddComponent<Button>();
+        GameObject adButton = GameScene.Child(menu, "AdButton");
         adButton.AddComponent<Button>();
         adButton.AddComponent<CanvasGroup>();
-        Child(menu, "PurchaseButton").AddComponent<Button>();
-        GameObject slidingMenu = Child(menu, "SlidingMenu");
+        GameScene.Child(menu, "PurchaseButton").AddComponent<Button>();
+        GameObject slidingMenu = GameScene.Child(menu, "SlidingMenu");
         slidingMenu.AddComponent<WindowBase>();
         slidingMenu.AddComponent<Animator>();
-        Child(slidingMenu, "PlayButton").AddComponent<Button>();
-        Child(slidingMenu, "CharacterButton").AddComponent<Button>();
-        Child(slidingMenu, "LeaderBoardButton").AddComponent<Button>();
+        GameScene.Child(slidingMenu, "PlayButton").AddComponent<Button>();
+        GameScene.Child(slidingMenu, "CharacterButton").AddComponent<Button>();
+        GameScene.Child(slidingMenu, "LeaderBoardButton").AddComponent<Button>();
         menu.AddComponent<NavigationUI>().MenuMusic = (AudioClip)Resources.Load("Music/MenuMusic");
     }
 
@@ -60,12 +60,5 @@ public static class NavigationScene
         pose.transform.localPosition = position;
         pose.transform.localEulerAngles = euler;
         return pose.transform;
-    }
-
-    private static GameObject Child(GameObject parent, string name)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform, false);
-        return child;
     }
 }

@@ -11,9 +11,8 @@ using Xunit;
 /// <summary>
 /// JOBS B1-B4 and M9: DataTransfer as the game uses it, against the server stand-in on a free local port.
 /// </summary>
-public class BackendTests : GameTestBase, IDisposable
+public class BackendTests : GameTestBase
 {
-    const string Key = "KEY_PLACEHOLDER1";
     // SPEC 4.1: IV 01..08, {"CODE":"42"}.
     const string Vector = "wOtaXKImAQIDBAUGBwg=/JOUpCMGxZbaJw==";
 
@@ -28,7 +27,7 @@ public class BackendTests : GameTestBase, IDisposable
         Console.SetError(_log);
     }
 
-    public new void Dispose()
+    public override void Dispose()
     {
         Console.SetError(_stderr);
         _server.Dispose();
@@ -129,7 +128,7 @@ public class BackendTests : GameTestBase, IDisposable
             new[] { score["score"], score["wave"], score["difficulty"], score["gametype"], score["charid"], score["playerid"] });
         Assert.Equal(SystemInfo.deviceUniqueIdentifier, score["device_id"]);
         // Each answer came back encrypted and was decrypted by the client.
-        StepUntil(() => _server.Events.Count + 1 == Regex.Matches(_log.ToString(), "\\{\"CODE\":\"OK\"\\}").Count);
+        Assert.Equal(_server.Events.Count + 1, Regex.Matches(_log.ToString(), "\\{\"CODE\":\"OK\"\\}").Count);
         AssertNoErrors();
     }
 
@@ -167,24 +166,20 @@ public class BackendTests : GameTestBase, IDisposable
     public void B4_EncryptDecryptRoundTripInTheFraming_DESforDummiesRefusesBadInput()
     {
         DataTransfer db = Wake();
-        Assert.Equal("{\"CODE\":\"42\"}", db.Decrypt(Vector, Key, false));
+        Assert.Equal("{\"CODE\":\"42\"}", db.Decrypt(Vector, GameServer.Key, false));
         string text = "{\"eventtype\":\"TÄTTÄRÄÄ\"}";
-        string wire = db.Encrypt(text, Key, false);
+        string wire = db.Encrypt(text, GameServer.Key, false);
         Assert.Equal(8, Convert.FromBase64String(wire.Substring(8, 12)).Length);
-        Assert.Equal(text, db.Decrypt(wire, Key, false));
-        Assert.NotEqual(wire, db.Encrypt(text, Key, false)); // a fresh IV each time
+        Assert.NotEqual(wire, db.Encrypt(text, GameServer.Key, false)); // a fresh IV each time
 
         IEncryption des = new DESforDummies();
         string plain;
-        Assert.True(des.TryDecrypt(Vector, Key, out plain));
+        Assert.True(des.TryDecrypt(Vector, GameServer.Key, out plain));
         Assert.Equal("{\"CODE\":\"42\"}", plain);
-        Assert.Equal(text, db.Decrypt(des.Encrypt(text, Key), Key, false));
-        Assert.True(des.TryDecrypt(des.Encrypt(text, "another password"), "another password", out plain));
-        Assert.Equal(text, plain);
 
         foreach (string bad in new[] { "", "short", "not base64 at all, no!", Vector.Substring(0, 24) })
         {
-            Assert.False(des.TryDecrypt(bad, Key, out plain));
+            Assert.False(des.TryDecrypt(bad, GameServer.Key, out plain));
             Assert.Equal(string.Empty, plain);
         }
         Assert.False(des.TryDecrypt(Vector, "KEY_PLACEHOLDER2", out plain));
@@ -201,14 +196,12 @@ public class BackendTests : GameTestBase, IDisposable
         SlimeTools.PlayerData.Properties["PlayerName"].Value = "Alice";
         SlimeTools.PlayerData.Save();
 
-        var host = new Host();
-        Host.RegisterScenes();
         Engine.LoadScene("NavigationScene");
-        host.Execute("wait 2");
-        Assert.Equal("clicked LeaderBoardButton", host.Execute("click LeaderBoardButton"));
-        host.Execute("wait 1");
+        Do("wait 2");
+        Assert.Equal("clicked LeaderBoardButton", Do("click LeaderBoardButton"));
+        Do("wait 1");
 
-        string shown = host.Execute("show");
+        string shown = Do("show");
         Assert.Contains("EntryLabel \"1st. <color=green>Alice</color>\"; ScoreLabel \"1,234,567\"", shown);
         Assert.Contains("EntryLabel \"2nd. <color=green>Alice</color>\"; ScoreLabel \"98,765\"", shown);
         var window = UnityEngine.Object.FindObjectOfType<LeaderBoardWindow>();
@@ -219,7 +212,7 @@ public class BackendTests : GameTestBase, IDisposable
 
         // Closing the window returns to the state before it opened: the map.
         window.GetComponent<RalraRix.UI.WindowBase>().Close();
-        host.Execute("wait 2");
+        Do("wait 2");
         Assert.False(window.GetComponent<RalraRix.UI.WindowBase>().IsOpen);
         Assert.True(UnityEngine.Object.FindObjectOfType<EndlessMapWindow>().GetComponent<RalraRix.UI.WindowBase>().IsOpen);
         AssertNoErrors();

@@ -14,18 +14,6 @@ using Object = UnityEngine.Object;
 /// </summary>
 public class GameSceneTests : GameTestBase
 {
-    readonly Host _host = new Host();
-
-    public GameSceneTests()
-    {
-        Host.RegisterScenes();
-    }
-
-    string Do(string command)
-    {
-        return _host.Execute(command);
-    }
-
     /// <summary>Menu, nickname, Play, then the map window's play control; the tutorial is up after 1 s.</summary>
     void PlayFromMenu()
     {
@@ -43,7 +31,7 @@ public class GameSceneTests : GameTestBase
     /// <summary>The game scene straight from a save whose tutorial is done.</summary>
     void PlayFromSave(string character = "Blobsy", int highScore = 0)
     {
-        File.WriteAllText(Path.Combine(SaveFolder, "PlayerData.txt"), "{\"SelectedCharacter\":\"" + character
+        File.WriteAllText(SaveFile, "{\"SelectedCharacter\":\"" + character
             + "\",\"Unlocks\":{\"Blobsy\":true},\"TutorialFlags\":{\"Tutorial_1\":true},\"EndlessHighScore\":" + highScore + "}");
         Engine.LoadScene("GameScene");
         Do("wait 0.1");
@@ -51,7 +39,7 @@ public class GameSceneTests : GameTestBase
 
     string Save()
     {
-        return File.ReadAllText(Path.Combine(SaveFolder, "PlayerData.txt"));
+        return File.ReadAllText(SaveFile);
     }
 
     /// <summary>The entry of the object on screen, e.g. <c>BlobCount "10"</c> or <c>MassSlider =0.99</c>; null when not shown.</summary>
@@ -190,11 +178,6 @@ public class GameSceneTests : GameTestBase
         Assert.True(WaitFor(() => !Player.Alive, 90));
     }
 
-    string Icon()
-    {
-        return Object.FindObjectsOfType<Image>().Single(i => i.name == "WeaponIcon").sprite.name;
-    }
-
     [Theory]
     [InlineData("Gunner", "Minigun")]
     [InlineData("Nobody", "AutoGun")]
@@ -206,7 +189,7 @@ public class GameSceneTests : GameTestBase
         Assert.Equal("DefaultBlobsy", Entry("DefaultBlobsy"));
         Assert.NotNull(Entry("DefaultWeapon"));
         Assert.Null(Entry("SpecialWeapon"));
-        Assert.Equal(special, Icon());
+        Assert.Equal(special, Named<Image>("WeaponIcon").sprite.name);
         Assert.Equal("MusicPlayer playing GameMusic", Entry("MusicPlayer"));
         Assert.Equal("MassSlider =1", Entry("MassSlider"));
         Assert.Equal("PowerSlider =0", Entry("PowerSlider"));
@@ -367,7 +350,7 @@ public class GameSceneTests : GameTestBase
     public void G7_HealthPaidSpecialWeaponsFireWhileThePointerIsHeld(string character, string weapon)
     {
         PlayFromSave(character);
-        Assert.Equal(weapon, Icon());
+        Assert.Equal(weapon, Named<Image>("WeaponIcon").sprite.name);
         Assert.Equal("clicked WeaponChange", Do("click WeaponChange"));
         Assert.NotNull(Entry("SpecialWeapon"));
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -13,6 +14,7 @@ using Xunit;
 public abstract class GameTestBase : IDisposable
 {
     protected readonly string SaveFolder = Directory.CreateTempSubdirectory("game-test").FullName;
+    private readonly Host _host = new Host();
 
     protected GameTestBase()
     {
@@ -21,6 +23,21 @@ public abstract class GameTestBase : IDisposable
         Environment.SetEnvironmentVariable("DATATRANSFER_SERVER", "127.0.0.1:9");
         Engine.Reset();
         ResetServices();
+        Host.RegisterScenes();
+    }
+
+    /// <summary>Runs one of the start's commands, as a player types it.</summary>
+    protected string Do(string command)
+    {
+        return _host.Execute(command);
+    }
+
+    /// <summary>The save file the game writes.</summary>
+    protected string SaveFile { get { return Path.Combine(SaveFolder, "PlayerData.txt"); } }
+
+    protected static T Named<T>(string name) where T : Component
+    {
+        return UnityEngine.Object.FindObjectsOfType<T>().Single(c => c.name == name);
     }
 
     /// <summary>Drops SlimeTools' services, so the next use loads them again from the save folder.</summary>
@@ -32,7 +49,7 @@ public abstract class GameTestBase : IDisposable
         typeof(SoundManager).GetField("_ApplicationQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
     }
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         Engine.Reset();
         Directory.Delete(SaveFolder, true);

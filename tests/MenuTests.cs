@@ -13,8 +13,6 @@ using Xunit;
 /// </summary>
 public class MenuTests : GameTestBase
 {
-    private readonly Host _host = new Host();
-
     /// <summary>Saves a returning player (named Ann) with these values, then loads the menu scene.</summary>
     private void StartMenu(params (string Key, object Value)[] saved)
     {
@@ -28,7 +26,6 @@ public class MenuTests : GameTestBase
 
     private static void LoadMenu()
     {
-        Host.RegisterScenes();
         Engine.LoadScene("NavigationScene");
     }
 
@@ -40,41 +37,26 @@ public class MenuTests : GameTestBase
         return unlocks;
     }
 
-    private string Run(string command)
-    {
-        return _host.Execute(command);
-    }
-
-    private string Show()
-    {
-        return _host.Execute("show");
-    }
-
     private void Click(string name)
     {
-        Assert.Equal("clicked " + name, _host.Execute("click " + name));
+        Assert.Equal("clicked " + name, Do("click " + name));
     }
 
     /// <summary>The save file as the game wrote it.</summary>
     private MiniJSON.JSON Saved()
     {
-        return new MiniJSON.JSON { serialized = File.ReadAllText(Path.Combine(SaveFolder, "PlayerData.txt")) };
-    }
-
-    private static T Named<T>(string name) where T : Component
-    {
-        return UnityEngine.Object.FindObjectsOfType<T>().Single(c => c.name == name);
+        return new MiniJSON.JSON { serialized = File.ReadAllText(SaveFile) };
     }
 
     [Fact]
     public void M1_StartUpBringsUpTheServicesAndTheMenuMusic()
     {
         StartMenu(("MusicVolume", 0.5f));
-        Run("wait 0.1");
+        Do("wait 0.1");
 
         Assert.Equal(new[] { "SettingsWindowMinimal", "ConfirmDialog", "NoticeDialog", "InputWindow", "RewardPopUp" }, SlimeTools.UI.WindowDic.Keys);
         Assert.Equal(6, SlimeTools.DataTool["Characters"].Data.Count);
-        string shown = Show();
+        string shown = Do("show");
         Assert.Contains("BlobAmount \"0\"", shown);
         Assert.Contains("MusicPlayer playing MenuMusic", shown);
         Assert.Equal(0.5f, UnityEngine.Object.FindObjectOfType<MusicVolumeHook>().GetComponent<AudioSource>().volume);
@@ -86,8 +68,8 @@ public class MenuTests : GameTestBase
         using var server = new GameServer("127.0.0.1:0");
         Environment.SetEnvironmentVariable("DATATRANSFER_SERVER", server.Address);
         LoadMenu();
-        Run("wait 1.1");
-        string shown = Show();
+        Do("wait 1.1");
+        string shown = Do("show");
         Assert.Contains("Header \"Give yourself a nickname!\"; InputBox []", shown);
         Assert.DoesNotContain("CancelButton", shown);
         Assert.DoesNotContain("PlayButton", shown);
@@ -96,24 +78,24 @@ public class MenuTests : GameTestBase
         Click("SettingsButton");
         Click("PurchaseButton");
         Click("AdButton");
-        shown = Show();
+        shown = Do("show");
         Assert.DoesNotContain("SettingsWindowMinimal", shown);
         Assert.DoesNotContain("BuyMoreBlobsPopUp", shown);
         Assert.DoesNotContain("RewardPopUp", shown);
 
         // Two letters: the text turns red and the prompt stays.
-        Assert.Equal("typed \"ab\" into InputBox", Run("type InputBox a b"));
+        Assert.Equal("typed \"ab\" into InputBox", Do("type InputBox a b"));
         Click("OKButton");
-        Assert.Contains("InputBox [ab]", Show());
+        Assert.Contains("InputBox [ab]", Do("show"));
         Assert.Equal(Color.red, Named<Text>("InputText").color);
 
-        Run("type InputBox Ann");
+        Do("type InputBox Ann");
         Assert.Equal(Color.white, Named<Text>("InputText").color);
         Click("OKButton");
         Assert.Equal("Ann", Saved()["PlayerName"]);
-        Assert.DoesNotContain("InputWindow", Show());
-        Run("wait 1");
-        shown = Show();
+        Assert.DoesNotContain("InputWindow", Do("show"));
+        Do("wait 1");
+        shown = Do("show");
         Assert.Contains("SlidingMenu; PlayButton; CharacterButton; LeaderBoardButton", shown);
         Assert.Contains("MapWindow", shown);
         Assert.NotEqual("-1", UnityEngine.Object.FindObjectOfType<Backend.DataTransfer>().PlayerId());
@@ -123,13 +105,13 @@ public class MenuTests : GameTestBase
     public void M3_AReturningPlayerSkipsThePromptAndTheMenuOpensAfterOneSecond()
     {
         StartMenu();
-        Run("wait 0.9");
-        string shown = Show();
+        Do("wait 0.9");
+        string shown = Do("show");
         Assert.DoesNotContain("InputWindow", shown);
         Assert.DoesNotContain("MapWindow", shown);
 
-        Run("wait 0.2");
-        shown = Show();
+        Do("wait 0.2");
+        shown = Do("show");
         Assert.Contains("SlidingMenu", shown);
         Assert.Contains("MapWindow", shown);
     }
@@ -138,34 +120,34 @@ public class MenuTests : GameTestBase
     public void M4_TheBlobCounterShowsThousandsOnEveryChangeAndEveryHalfSecond()
     {
         StartMenu(("Blobsies", 1234567));
-        Run("wait 1.1");
-        Assert.Contains("BlobAmount \"1,234,567\"", Show());
+        Do("wait 1.1");
+        Assert.Contains("BlobAmount \"1,234,567\"", Do("show"));
 
         // BLOBCOUNT_UPDATE refreshes it at once.
         SlimeTools.GM.AddBlobsies(1000);
-        Assert.Contains("BlobAmount \"1,235,567\"", Show());
+        Assert.Contains("BlobAmount \"1,235,567\"", Do("show"));
 
         // A change without the event shows within half a second.
         SlimeTools.PlayerData.Properties["Blobsies"].Value = 2000;
-        Run("wait 0.6");
-        Assert.Contains("BlobAmount \"2,000\"", Show());
+        Do("wait 0.6");
+        Assert.Contains("BlobAmount \"2,000\"", Do("show"));
     }
 
     [Fact]
     public void M5_PlayMovesTheCameraToTheMapWhoseControlStartsTheGame()
     {
         StartMenu(("EndlessHighScore", 4321));
-        Run("wait 1.1");
-        Assert.Contains("MapWindow; Score \"4,321\"; PlayEndless", Show());
+        Do("wait 1.1");
+        Assert.Contains("MapWindow; Score \"4,321\"; PlayEndless", Do("show"));
         Click("CharacterButton");
-        Run("wait 1.1");
-        Assert.DoesNotContain("MapWindow", Show());
+        Do("wait 1.1");
+        Assert.DoesNotContain("MapWindow", Do("show"));
 
         Click("PlayButton");
-        Run("wait 0.5");
-        Assert.DoesNotContain("MapWindow", Show());
-        Run("wait 0.6");
-        string shown = Show();
+        Do("wait 0.5");
+        Assert.DoesNotContain("MapWindow", Do("show"));
+        Do("wait 0.6");
+        string shown = Do("show");
         Assert.Contains("Main Camera (0, 10, -10)", shown);
         Assert.Contains("MapWindow; Score \"4,321\"; PlayEndless", shown);
 
@@ -178,12 +160,12 @@ public class MenuTests : GameTestBase
     public void M6_TheCharacterScreenShowsASlotPerCharacterAndTheSelectedOneInThePreview()
     {
         StartMenu(("SelectedCharacter", "Gunner"), ("Unlocks", Unlocks("Blobsy", "Gunner")));
-        Run("wait 1.1");
+        Do("wait 1.1");
         Click("CharacterButton");
-        Assert.DoesNotContain("CharacterSelector", Show());
-        Run("wait 1.1");
+        Assert.DoesNotContain("CharacterSelector", Do("show"));
+        Do("wait 1.1");
 
-        string shown = Show();
+        string shown = Do("show");
         Assert.Contains("Main Camera (0, 1, -4)", shown);
         Assert.Contains("CharacterSelector; Blobsy; Icon; Gunner; Icon; Lobber; Icon; Locked; Punchy; Icon; Locked; "
             + "Scatter; Icon; Locked; Charger; Icon; Locked", shown);
@@ -198,8 +180,8 @@ public class MenuTests : GameTestBase
 
         // A drag to the right turns the preview.
         Transform preview = UnityEngine.Object.FindObjectOfType<CharacterChanger>().transform;
-        Run("drag 0 0");
-        Assert.Equal("drag at (1, 0, 0) on CharacterChanger", Run("drag 1 0"));
+        Do("drag 0 0");
+        Assert.Equal("drag at (1, 0, 0) on CharacterChanger", Do("drag 1 0"));
         Assert.NotEqual(0.0, preview.forward.x, 2);
     }
 
@@ -207,18 +189,18 @@ public class MenuTests : GameTestBase
     public void M7_AnUnlockedCharacterBecomesTheSelectedOneAndPlaysTheNextRound()
     {
         StartMenu(("Unlocks", Unlocks("Blobsy", "Lobber")));
-        Run("wait 1.1");
+        Do("wait 1.1");
         Click("CharacterButton");
-        Run("wait 1.1");
+        Do("wait 1.1");
 
         Click("Lobber");
         Assert.Equal("Lobber", SlimeTools.GM.SelectedCharacter);
-        Assert.Contains("Cap (0, 1, 0)", Show());
+        Assert.Contains("Cap (0, 1, 0)", Do("show"));
 
         Click("PlayButton");
-        Run("wait 1.1");
+        Do("wait 1.1");
         Click("PlayEndless");
-        Run("wait 0.1");
+        Do("wait 0.1");
         Assert.Equal("Thrower", Named<Image>("WeaponIcon").sprite.name);
     }
 
@@ -226,34 +208,34 @@ public class MenuTests : GameTestBase
     public void M8_BuyingALockedCharacter_CancelNotEnoughAndEnoughBlobs()
     {
         StartMenu(("Blobsies", 120));
-        Run("wait 1.1");
+        Do("wait 1.1");
         Click("CharacterButton");
-        Run("wait 1.1");
+        Do("wait 1.1");
 
         // Cancel: nothing changes (a premium character shows its price).
         Click("Charger");
-        Assert.Contains("Header \"Buy Character\"; Message \"Buy Charger for 0.99\"", Show());
+        Assert.Contains("Header \"Buy Character\"; Message \"Buy Charger for 0.99\"", Do("show"));
         Click("CancelButton");
-        string shown = Show();
+        string shown = Do("show");
         Assert.DoesNotContain("ConfirmDialog", shown);
         Assert.Contains("Charger; Icon; Locked", shown);
 
         Click("Lobber");
-        Assert.Contains("Message \"Buy Lobber for 150\"", Show());
+        Assert.Contains("Message \"Buy Lobber for 150\"", Do("show"));
         Click("OKButton");
-        Assert.Contains("Header \"Oh No!\"; Message \"Not enough Blobs\"", Show());
+        Assert.Contains("Header \"Oh No!\"; Message \"Not enough Blobs\"", Do("show"));
         Click("OKButton");
-        Assert.Contains("BlobAmount \"120\"", Show());
+        Assert.Contains("BlobAmount \"120\"", Do("show"));
 
         Click("Gunner");
         Click("OKButton");
-        shown = Show();
+        shown = Do("show");
         Assert.Contains("BlobAmount \"20\"", shown);
         Assert.Contains("ItemNameLabel \"Gunner\"", shown);
         Assert.Contains("Gunner; Icon; Lobber", shown);
         Assert.Contains("Moustache", shown);
         Click("OKButton");
-        Assert.DoesNotContain("RewardPopUp", Show());
+        Assert.DoesNotContain("RewardPopUp", Do("show"));
 
         MiniJSON.JSON saved = Saved();
         Assert.Equal(20L, saved["Blobsies"]);
@@ -265,12 +247,12 @@ public class MenuTests : GameTestBase
     public void M10_TheSettingsWindowTogglesAndItsSlidersSetTheKeptVolumes()
     {
         StartMenu();
-        Run("wait 1.1");
+        Do("wait 1.1");
         Click("SettingsButton");
-        Assert.Contains("SettingsWindowMinimal; AudioSlider =1; MusicSlider =1", Show());
+        Assert.Contains("SettingsWindowMinimal; AudioSlider =1; MusicSlider =1", Do("show"));
 
-        Run("slide MusicSlider 0.25");
-        Run("slide AudioSlider 0.5");
+        Do("slide MusicSlider 0.25");
+        Do("slide AudioSlider 0.5");
         Assert.Equal(0.25f, UnityEngine.Object.FindObjectOfType<MusicVolumeHook>().GetComponent<AudioSource>().volume);
         Assert.Equal(Math.Pow(0.5, 1 / Math.Log(10, 4)), AudioListener.volume, 3);
         MiniJSON.JSON saved = Saved();
@@ -278,16 +260,16 @@ public class MenuTests : GameTestBase
         Assert.Equal(0.5, saved["SoundVolume"]);
 
         Click("SettingsButton");
-        Assert.DoesNotContain("SettingsWindowMinimal", Show());
+        Assert.DoesNotContain("SettingsWindowMinimal", Do("show"));
     }
 
     [Fact]
     public void M11_AFinishedAdGives25Blobs_ASkippedOneNothing_AfterThreeANotice()
     {
         StartMenu();
-        Run("wait 1.1");
+        Do("wait 1.1");
         Click("AdButton");
-        string shown = Show();
+        string shown = Do("show");
         Assert.DoesNotContain("RewardPopUp", shown);
         Assert.Contains("BlobAmount \"0\"", shown);
 
@@ -295,17 +277,17 @@ public class MenuTests : GameTestBase
         {
             Advertisement.NextResult = ShowResult.Finished;
             Click("AdButton");
-            Assert.Contains("ItemNameLabel \"25 Blobsies!\"", Show());
+            Assert.Contains("ItemNameLabel \"25 Blobsies!\"", Do("show"));
             Assert.Equal("ClearBlob", Named<Image>("Icon").sprite.name);
             Click("OKButton");
         }
-        Assert.Contains("BlobAmount \"75\"", Show());
+        Assert.Contains("BlobAmount \"75\"", Do("show"));
         Assert.Equal(0.5f, Named<CanvasGroup>("AdButton").alpha);
         Assert.Equal(0L, Saved()["Ad_Count"]);
 
         Advertisement.NextResult = ShowResult.Finished;
         Click("AdButton");
-        Assert.Contains("Header \"Notice\"; Message \"No Adds remaining, check back later.\"", Show());
+        Assert.Contains("Header \"Notice\"; Message \"No Adds remaining, check back later.\"", Do("show"));
     }
 
     [Theory]
@@ -314,49 +296,49 @@ public class MenuTests : GameTestBase
     public void M11_SpentAdsComeBackTwoHoursAfterTheLast(int hoursAgo, string blobs)
     {
         StartMenu(("Ad_Count", 0), ("Ad_TimeStamp", DateTime.Now.AddHours(-hoursAgo)));
-        Run("wait 1.1");
+        Do("wait 1.1");
         Advertisement.NextResult = ShowResult.Finished;
         Click("AdButton");
-        Assert.Contains("BlobAmount \"" + blobs + "\"", Show());
+        Assert.Contains("BlobAmount \"" + blobs + "\"", Do("show"));
     }
 
     [Fact]
     public void M12_ThePurchasePanelTogglesOpenAndShut()
     {
         StartMenu();
-        Run("wait 1.1");
+        Do("wait 1.1");
         Click("PurchaseButton");
-        Assert.Contains("BuyMoreBlobsPopUp", Show());
+        Assert.Contains("BuyMoreBlobsPopUp", Do("show"));
         Click("PurchaseButton");
-        Assert.DoesNotContain("BuyMoreBlobsPopUp", Show());
+        Assert.DoesNotContain("BuyMoreBlobsPopUp", Do("show"));
     }
 
     [Fact]
     public void M13_EscapeAsksToCloseTheApplication_CancelStaysOkQuits()
     {
         StartMenu();
-        Run("wait 1.1");
-        Assert.Equal("pressed Escape", Run("key Escape"));
-        Assert.Contains("Header \"Close application?\"", Show());
+        Do("wait 1.1");
+        Assert.Equal("pressed Escape", Do("key Escape"));
+        Assert.Contains("Header \"Close application?\"", Do("show"));
         Click("CancelButton");
-        Assert.DoesNotContain("ConfirmDialog", Show());
+        Assert.DoesNotContain("ConfirmDialog", Do("show"));
         Assert.False(Engine.QuitRequested);
 
-        Run("key Escape");
-        Assert.Equal("clicked OKButton; the application quit", Run("click OKButton"));
+        Do("key Escape");
+        Assert.Equal("clicked OKButton; the application quit", Do("click OKButton"));
     }
 
     [Fact]
     public void M14_DebugUnlockAllUnlocksAndSavesEveryCharacter()
     {
         StartMenu();
-        Run("wait 1.1");
-        Assert.Equal("ran NavigationUI.UNLOCK_ALL", Run("menu DEBUG_UNLOCK_ALL"));
+        Do("wait 1.1");
+        Assert.Equal("ran NavigationUI.UNLOCK_ALL", Do("menu DEBUG_UNLOCK_ALL"));
 
         var unlocks = (MiniJSON.JSON)Saved()["Unlocks"];
         Assert.Equal(new[] { "Blobsy", "Gunner", "Lobber", "Punchy", "Scatter", "Charger" }, unlocks.fields.Keys);
         Click("CharacterButton");
-        Run("wait 1.1");
-        Assert.DoesNotContain("Locked", Show());
+        Do("wait 1.1");
+        Assert.DoesNotContain("Locked", Do("show"));
     }
 }

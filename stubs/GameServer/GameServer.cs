@@ -79,7 +79,7 @@ public class GameServer : IDisposable
     {
         var fields = new Dictionary<string, string>();
         string json;
-        if (data == null || !_crypto.TryDecrypt(data, Key, out json))
+        if (!_crypto.TryDecrypt(data, Key, out json))
             return fields;
         using (JsonDocument doc = JsonDocument.Parse(json))
         {
