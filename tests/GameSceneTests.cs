@@ -539,24 +539,6 @@ public class GameSceneTests : GameTestBase
         Assert.Equal(20, guard.Health);
     }
 
-    /// <summary>
-    /// What the boss's animator controller does (the stand-in plays no clips): the turn and barf clips
-    /// raise their events, and the laugh state is entered and left.
-    /// </summary>
-    void BossClips(EnemyBehavior boss)
-    {
-        if (Flag(boss, "Laugh"))
-        {
-            boss.anim.ResetTrigger(Animator.StringToHash("Laugh"));
-            boss.anim.Play("Laugh", 0);
-            boss.anim.Play("Idle", 0);
-        }
-        if (Flag(boss, "TurnLeft") || Flag(boss, "TurnRight"))
-            boss.gameObject.SendMessage("Turned");
-        if (Flag(boss, "Barf"))
-            boss.gameObject.SendMessage("BarfOpen");
-    }
-
     [Fact]
     public void G8_TheBossWalksItsCornersAndThrowsSpawnersThatLandAsEnemies()
     {
@@ -567,17 +549,20 @@ public class GameSceneTests : GameTestBase
         Assert.True(Flag(boss, "Move"));
         Assert.Equal(2.5f, Vector3.Distance(start, boss.transform.position), 0.2f);
 
-        int before = All<EnemyBehavior>().Length;
-        Assert.True(WaitFor(() => { BossClips(boss); return Entry("Spawner") != null; }, 3));
+        // Its animator plays the turn toward the player, whose end raises the barf that throws the spawners.
+        bool turned = false;
+        Assert.True(WaitFor(() => { turned |= Flag(boss, "TurnLeft") || Flag(boss, "TurnRight"); return Entry("Spawner") != null; }, 3));
+        Assert.True(turned);
         Assert.Equal(5, All<EntitySpawner>().Length);
         Assert.True(WaitFor(() => All<EntitySpawner>().Length == 0, 5));
         List<EnemyBehavior> landed = All<EnemyBehavior>().Where(e => !e.IsWorthScore).ToList();
         Assert.Equal(5, landed.Count);
         Assert.All(landed, e => Assert.InRange(e.transform.position.magnitude, 3, 17));
 
-        // After an idle spell it turns to its next corner and walks on.
+        // After an idle spell it turns to its next corner, walks on and throws again.
         Vector3 barfed = boss.transform.position;
-        Assert.True(WaitFor(() => { BossClips(boss); return Vector3.Distance(barfed, boss.transform.position) > 2; }, 5));
+        Assert.True(WaitFor(() => Vector3.Distance(barfed, boss.transform.position) > 2, 5));
+        Assert.True(WaitFor(() => All<EntitySpawner>().Length == 5, 10));
     }
 
     /// <summary>An upgrade dropped as a cleared wave drops it, from height 10.</summary>

@@ -1,19 +1,28 @@
-// Plain stand-in for the Unity engine's animation components: Animator and Animation keep the state the code sets; nothing is animated.
+// Plain stand-in for the Unity engine's animation components: Animator and Animation play their clips' timing and events; nothing is drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     /// <summary>
-    /// Keeps the parameters and the state last played. There is no controller, so no transitions run:
-    /// a trigger is a bool that stays set until it is reset, and the state changes only through Play.
+    /// Keeps the parameters and the state last played. Each frame the engine advances layer 0 through its
+    /// listed states: one whose parameter is on is entered (a trigger is used up), its clip's events are
+    /// sent to the object's behaviours at their times, and at the clip's end the layer goes back to the
+    /// state it came from. An Animator with no states listed changes state only through Play.
     /// </summary>
     public class Animator : Behaviour
     {
         private Dictionary<int, bool> _bools = new Dictionary<int, bool>();
+        private HashSet<int> _triggers = new HashSet<int>();
         private Dictionary<int, int> _states = new Dictionary<int, int>();
         /// <summary>State machine behaviours; they get the enter and exit of every state.</summary>
         [SerializeField]
         private List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
+        /// <summary>The states of layer 0, each a clip named after the state and the parameter that enters it.</summary>
+        [SerializeField]
+        private List<AnimationClip> states = new List<AnimationClip>();
+        private AnimationClip _playing;
+        private float _playTime;
+        private int _cameFrom;
 
         /// <summary>A stable hash of a parameter or state name (FNV-1a).</summary>
         public static int StringToHash(string name)
@@ -34,7 +43,11 @@ namespace UnityEngine
             return _bools.TryGetValue(id, out value) && value;
         }
 
-        public void SetTrigger(int id) { _bools[id] = true; }
+        public void SetTrigger(int id)
+        {
+            _bools[id] = true;
+            _triggers.Add(id);
+        }
 
         public void ResetTrigger(int id) { _bools[id] = false; }
 
@@ -44,10 +57,42 @@ namespace UnityEngine
             if (_states.ContainsKey(layer))
                 foreach (var b in behaviours)
                     b.OnStateExit(this, info, layer);
+            _cameFrom = info.nameHash;
             _states[layer] = StringToHash(stateName);
+            _playing = states.Find(c => c.name == stateName);
+            _playTime = 0f;
             info = GetCurrentAnimatorStateInfo(layer);
             foreach (var b in behaviours)
                 b.OnStateEnter(this, info, layer);
+        }
+
+        /// <summary>One frame of layer 0: enters a listed state whose parameter is on, or plays on the one entered.</summary>
+        internal void Advance(float deltaTime)
+        {
+            if (_playing == null)
+            {
+                var entered = states.Find(c => GetBool(StringToHash(c.name)));
+                if (entered == null)
+                    return;
+                int id = StringToHash(entered.name);
+                if (_triggers.Contains(id))
+                    ResetTrigger(id);
+                Play(entered.name, 0);
+            }
+            var clip = _playing;
+            float from = _playTime;
+            _playTime += deltaTime;
+            bool ended = _playTime >= clip.length;
+            foreach (var e in clip.events)
+                if (e.time >= from && (e.time < _playTime || ended))
+                    gameObject.SendMessage(e.functionName, e.stringParameter);
+            if (!ended || _playing != clip)
+                return;
+            var info = GetCurrentAnimatorStateInfo(0);
+            foreach (var b in behaviours)
+                b.OnStateExit(this, info, 0);
+            _states[0] = _cameFrom;
+            _playing = null;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

@@ -29,20 +29,20 @@ namespace UnityEngine
         public float length { get { return _length; } }
     }
 
-    /// <summary>An animation clip from Resources: a length and the events added to it.</summary>
+    /// <summary>An animation clip from Resources or a layout: a length and the events added to it.</summary>
     public class AnimationClip : Object
     {
-        private float _length = 1f;
         // Replaced, not changed, on AddEvent, so a copy made by Instantiate keeps its own list.
-        private AnimationEvent[] _events = new AnimationEvent[0];
+        [SerializeField]
+        internal AnimationEvent[] events = new AnimationEvent[0];
 
-        public float length { get { return _length; } }
+        public float length { get; private set; } = 1f;
 
         public void AddEvent(AnimationEvent evt)
         {
-            var events = new List<AnimationEvent>(_events);
-            events.Add(evt);
-            _events = events.ToArray();
+            var list = new List<AnimationEvent>(events);
+            list.Add(evt);
+            events = list.ToArray();
         }
     }
 

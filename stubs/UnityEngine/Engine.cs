@@ -47,7 +47,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// One frame: clock, fixed steps (FixedUpdate, physics), Start, Update, coroutines, LateUpdate, due
+        /// One frame: clock, fixed steps (FixedUpdate, physics), Start, Update, coroutines, animators, LateUpdate, due
         /// destroys, a pending scene load, then this frame's keys are cleared.
         /// </summary>
         public static void Step(float dt = 1f / 60f)
@@ -71,6 +71,11 @@ namespace UnityEngine
             RunStarts();
             Broadcast("Update");
             RunCoroutines();
+            foreach (GameObject go in objects.ToArray())
+                if (go.isLive)
+                    foreach (Animator animator in go.components.OfType<Animator>().ToArray())
+                        if (animator.enabled)
+                            animator.Advance(Time.deltaTime);
             Broadcast("LateUpdate");
             RunDestroyQueue();
 
