@@ -243,7 +243,7 @@ public class Host
                 line += " [" + field.text + "]";
             AudioSource source = t.GetComponent<AudioSource>();
             if (source != null && source.isPlaying)
-                line += " playing " + source.clip.name;
+                line += " playing" + (source.clip != null ? " " + source.clip.name : "");
             shown.Add(line);
         }
         return string.Join("; ", shown);

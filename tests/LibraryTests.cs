@@ -59,11 +59,16 @@ public class LibraryTests : GameTestBase
     {
         SoundManager sounds = SoundManager.instance;
 
-        // 2-D: a window's open sound plays on the manager's own source.
-        WindowBase window = Make<Animator>("Window").gameObject.AddComponent<WindowBase>();
-        window.OpenSound = Sound("UI", "WindowOpen");
+        // 2-D: a window from its layout plays its open and close sounds on the manager's own source.
+        WindowBase window = SlimeTools.UI.WindowDic["ConfirmDialog"];
+        Engine.Step();
+        AudioSource managerSource = sounds.GetComponent<AudioSource>();
         window.Open();
-        Assert.True(sounds.GetComponent<AudioSource>().isPlaying);
+        Assert.True(managerSource.isPlaying);
+        Engine.Run(1.1f);
+        Assert.False(managerSource.isPlaying);
+        window.Close();
+        Assert.True(managerSource.isPlaying);
         Assert.Null(sounds.Clip(Sound("UI", "Nope")));
         Assert.Null(sounds.Clip(Sound("Nope", "WindowOpen")));
         Assert.Null(sounds.Clip(Sound("UI", "Default")));
