@@ -74,19 +74,19 @@ public class LibraryTests : GameTestBase
         AudioSource source = SourceOn(caller);
         Assert.Equal("Death", source.clip.name);
         Assert.True(source.isPlaying);
-        Engine.Run(1.1f);
+        Do("wait 1.1");
         Assert.Null(SourceOn(caller));
         Assert.False(source.gameObject.activeSelf);
         sounds.Play3dClipOnce(Sound("Enemy", "Attack"), caller);
         Assert.Same(source, SourceOn(caller));
-        Engine.Run(1.1f);
+        Do("wait 1.1");
         sounds.Play3dClipOnce(Sound("Enemy", "Nope"), caller);
         Assert.Null(SourceOn(caller));
 
         // A requested source stays with its caller until released.
         GameObject held = sounds.RequestAudioSource(Sound("Enemy", "Absorbed"), caller);
         held.GetComponent<AudioSource>().Play();
-        Engine.Run(2f);
+        Do("wait 2");
         Assert.Same(held.transform.parent, caller.transform);
         sounds.ReleaseAudioSource(held);
         Assert.False(held.activeSelf);
@@ -193,9 +193,9 @@ public class LibraryTests : GameTestBase
         Engine.Step();
         Assert.Equal("+10", pop.GetComponentInChildren<Text>().text);
         Assert.Equal(1f, pop.GetComponent<CanvasGroup>().alpha);
-        Engine.Run(2.5f);
+        Do("wait 2.5");
         Assert.InRange(pop.GetComponent<CanvasGroup>().alpha, 0.4f, 0.6f);
-        Engine.Run(1f);
+        Do("wait 1");
         Assert.Equal(0f, pop.GetComponent<CanvasGroup>().alpha);
     }
 
@@ -213,9 +213,9 @@ public class LibraryTests : GameTestBase
         bar.FillImage = Make<Image>("Fill", bar.transform);
         Engine.Step();
         bar.Value = 2f;
-        Engine.Run(0.5f);
+        Do("wait 0.5");
         Assert.InRange(bar.FillImage.fillAmount, 0.45f, 0.55f);
-        Engine.Run(1f);
+        Do("wait 1");
         Assert.Equal(1f, bar.FillImage.fillAmount);
         bar.HardSetValue(0.2f);
         Engine.Step();
@@ -245,13 +245,13 @@ public class LibraryTests : GameTestBase
         Assert.Equal(150f, x(), 1);
         scroll.Next();
         items[2].Select();
-        Engine.Run(4f);
+        Do("wait 4");
         Assert.Equal(-50f, x(), 0);
         scroll.Next();
-        Engine.Run(4f);
+        Do("wait 4");
         Assert.Equal(-150f, x(), 0);
         scroll.Next();
-        Engine.Run(4f);
+        Do("wait 4");
         Assert.Equal(150f, x(), 0);
         scroll.Previous();
         Engine.Step();
@@ -288,10 +288,10 @@ public class LibraryTests : GameTestBase
         UI_ColorLerpBehavior lerp = Make<Image>("Lerp").gameObject.AddComponent<UI_ColorLerpBehavior>();
         lerp.Color_1 = new Color(0, 0, 0, 1);
         lerp.Color_2 = Color.white;
-        Engine.Run(0.5f);
+        Do("wait 0.5");
         Assert.InRange(fade.GetComponent<CanvasGroup>().alpha, 0.45f, 0.55f);
         Assert.InRange(lerp.GetComponent<Image>().color.r, 0.45f, 0.55f);
-        Engine.Run(1.25f);
+        Do("wait 1.25");
         Assert.InRange(fade.GetComponent<CanvasGroup>().alpha, 0.2f, 0.3f);
 
         // Resize: the child's size plus the added size.
@@ -515,11 +515,11 @@ public class LibraryTests : GameTestBase
         sequence._AnimationQueue = new List<AnimationClip>(queue);
         sequence._AnimationSpeed = new List<float> { 1f, 2f };
         actor.SetActive(true);
-        Engine.Run(0.5f);
+        Do("wait 0.5");
         Assert.True(animation.IsPlaying("A"));
-        Engine.Run(0.7f);
+        Do("wait 0.7");
         Assert.True(animation.IsPlaying("B"));
-        Engine.Run(0.5f);
+        Do("wait 0.5");
         Assert.True(animation.IsPlaying("C"));
 
         GameObject idle = Make("Idle");
@@ -550,9 +550,9 @@ public class LibraryTests : GameTestBase
         Engine.Step();
         Assert.Equal(Vector3.zero, spawned.position);
         spawner.Activate();
-        Engine.Run(0.25f);
+        Do("wait 0.25");
         Assert.InRange(spawned.position.x, 0.45f, 0.55f);
-        Engine.Run(0.5f);
+        Do("wait 0.5");
         Assert.InRange(spawned.position.x, 0.95f, 1.05f);
         Assert.True(spawned.GetComponent<Animator>().GetBool(Animator.StringToHash("Explode")));
         spawned.gameObject.SendMessage("SpawnAnimationTrigger");
@@ -591,7 +591,7 @@ public class LibraryTests : GameTestBase
         Rigidbody soft = UnityEngine.Object.Instantiate(hard.gameObject).GetComponent<Rigidbody>();
         soft.velocity = new Vector3(4, 0, 0);
         soft.transform.position = new Vector3(0, 0, 5);
-        Engine.Run(0.5f);
+        Do("wait 0.5");
         Assert.Equal("Death", SourceOn(hard.gameObject).clip.name);
         Assert.Null(SourceOn(soft.gameObject));
 
@@ -612,10 +612,10 @@ public class LibraryTests : GameTestBase
         Engine.Step();
         PlayerBehavior player = GameSession.Current.Player;
         EnemyBehavior chaser = SlimeTools.IM.SpawnEnemy(SlimeTools.DataTool["EnemyData", "Enemy"], new Vector3(10, 0, 0));
-        Engine.Run(0.2f);
+        Do("wait 0.2");
         Assert.True(chaser.RB.velocity.x < -1f);
         player.ReduceHP(player.Health);
-        Engine.Run(0.2f);
+        Do("wait 0.2");
         Assert.True(chaser.RB.velocity.x > 1f);
     }
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>A text file from Resources (.json, .txt).</summary>
+    /// <summary>A text file from Resources (.json).</summary>
     public class TextAsset : Object
     {
         private readonly string _text;

@@ -67,16 +67,14 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A sphere collider: radius 0.5 around center by default, tested by its bounding box.</summary>
+    /// <summary>A sphere collider: radius 0.5 around its object's position by default, tested by its bounding box.</summary>
     public class SphereCollider : Collider
     {
-        public Vector3 center { get; set; }
-
         public float radius { get; set; } = 0.5f;
 
         internal override Bounds GetWorldBounds()
         {
-            return WorldBounds(center, Vector3.one * (radius * 2f));
+            return WorldBounds(Vector3.zero, Vector3.one * (radius * 2f));
         }
     }
 

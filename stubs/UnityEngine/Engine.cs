@@ -91,14 +91,6 @@ namespace UnityEngine
             Time.frameCount++;
         }
 
-        /// <summary>Steps frames of dt for the given seconds.</summary>
-        public static void Run(float seconds, float dt = 1f / 60f)
-        {
-            int frames = (int)Math.Round(seconds / dt);
-            for (int i = 0; i < frames; i++)
-                Step(dt);
-        }
-
         /// <summary>For tests: destroys every object (DontDestroyOnLoad too), sets the clock back to 0, clears input and the quit flag.</summary>
         public static void Reset()
         {

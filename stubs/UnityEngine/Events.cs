@@ -7,8 +7,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
-    public delegate void UnityAction<T0>(T0 arg0);
-
     /// <summary>
     /// What the events share: the calls a layout wired (a member of an object, kept as an object
     /// reference so a copy of the prefab calls the copy), invoked before the listeners code added.
@@ -99,28 +97,13 @@ namespace UnityEngine.Events
         }
     }
 
-    /// <summary>An event with one argument.</summary>
+    /// <summary>An event with one argument, calling only what a layout wired.</summary>
     [Serializable]
     public abstract class UnityEvent<T0> : UnityEventBase
     {
-        [NonSerialized]
-        List<UnityAction<T0>> m_Calls;
-
-        public void AddListener(UnityAction<T0> call)
-        {
-            (m_Calls = m_Calls ?? new List<UnityAction<T0>>()).Add(call);
-        }
-
         public void Invoke(T0 arg0)
         {
             InvokePersistent(typeof(T0), arg0);
-            if (m_Calls != null)
-            {
-                foreach (UnityAction<T0> call in m_Calls.ToArray())
-                {
-                    call(arg0);
-                }
-            }
         }
     }
 }

@@ -20,10 +20,6 @@ namespace UnityEngine
         internal bool dontDestroyOnLoad;
         Transform m_Transform;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;

@@ -6,19 +6,13 @@ namespace UnityEngine
     /// <summary>The keys the code reads.</summary>
     public enum KeyCode
     {
-        None = 0,
         Escape = 27,
         UpArrow = 273
     }
 
-    /// <summary>The phase of a touch.</summary>
+    /// <summary>The phase of a touch: the game's TouchInput holds one, but nothing reads or sets a phase.</summary>
     public enum TouchPhase
     {
-        Began,
-        Moved,
-        Stationary,
-        Ended,
-        Canceled
     }
 
     /// <summary>Keys and the mouse, as the host sets them.</summary>

@@ -175,8 +175,8 @@ namespace UnityEngine
                     go.tag = Unquote(value);
                 else if (member == "layer")
                 {
-                    int layer;
-                    if (!int.TryParse(value, out layer) && (layer = LayerMask.NameToLayer(value)) < 0)
+                    int layer = LayerMask.NameToLayer(value);
+                    if (layer < 0)
                         throw new FormatException("unknown layer '" + value + "'");
                     go.layer = layer;
                 }
@@ -271,27 +271,12 @@ namespace UnityEngine
                 return array;
             }
             if (type.IsEnum)
-                return Enum.Parse(type, value.Replace('|', ','));
-            if (type == typeof(LayerMask))
-            {
-                int mask;
-                if (!int.TryParse(value, out mask))
-                    foreach (string name in value.Split('|'))
-                    {
-                        int layer = LayerMask.NameToLayer(name.Trim());
-                        if (layer < 0)
-                            throw new FormatException("unknown layer '" + name + "'");
-                        mask |= 1 << layer;
-                    }
-                return (LayerMask)mask;
-            }
+                return Enum.Parse(type, value);
             if (type.IsPrimitive || type == typeof(decimal))
                 return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
             if (value.StartsWith("(") && value.EndsWith(")"))
             {
                 float[] n = value.Substring(1, value.Length - 2).Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
-                if (type == typeof(Quaternion) && n.Length == 3)
-                    return Quaternion.Euler(n[0], n[1], n[2]);
                 var constructor = type.GetConstructor(Enumerable.Repeat(typeof(float), n.Length).ToArray());
                 if (constructor == null)
                     throw new FormatException(type.Name + " is not made of " + n.Length + " numbers");
@@ -352,42 +337,38 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Wires what the inspector wired: Component.Method (no argument, or the event's argument) and
+        /// Wires what the inspector wired: Component.Method (no argument, or the event's argument) or
         /// Component.Property (set to the event's argument) on the first component of that type in this prefab,
-        /// root first; Type.Method(text), a static method with one string argument; several as [a; b].
+        /// root first; or Type.Method(text), a static method with one string argument.
         /// </summary>
-        private void Wire(UnityEventBase evt, Type argument, string value)
+        private void Wire(UnityEventBase evt, Type argument, string call)
         {
             const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic;
-            var calls = value.StartsWith("[") && value.EndsWith("]") ? Split(value.Substring(1, value.Length - 2), ';') : new List<string> { value };
-            foreach (string call in calls)
+            int paren = call.IndexOf('(');
+            string head = paren < 0 ? call : call.Substring(0, paren).Trim();
+            int dot = head.LastIndexOf('.');
+            Type type = dot > 0 ? FindType(head.Substring(0, dot), typeof(object)) : null;
+            if (type == null)
+                throw new FormatException("expected Component.Method, not '" + call + "'");
+            string name = head.Substring(dot + 1);
+            if (paren >= 0)
             {
-                int paren = call.IndexOf('(');
-                string head = paren < 0 ? call : call.Substring(0, paren).Trim();
-                int dot = head.LastIndexOf('.');
-                Type type = dot > 0 ? FindType(head.Substring(0, dot), typeof(object)) : null;
-                if (type == null)
-                    throw new FormatException("expected Component.Method, not '" + call + "'");
-                string name = head.Substring(dot + 1);
-                if (paren >= 0)
-                {
-                    if (!call.EndsWith(")"))
-                        throw new FormatException("missing ')' in '" + call + "'");
-                    if (type.GetMethod(name, flags | BindingFlags.Static, null, new[] { typeof(string) }, null) == null)
-                        throw new FormatException(type.Name + " has no static method " + name + "(string)");
-                    evt.AddPersistentListener(type, name, Unquote(call.Substring(paren + 1, call.Length - paren - 2).Trim()));
-                    continue;
-                }
-                Component target = _objects.Select(o => o.GetComponent(type)).FirstOrDefault(c => c != null);
-                if (target == null)
-                    throw new FormatException("no " + type.Name + " in this prefab for " + call);
-                PropertyInfo property = argument == null ? null : type.GetProperty(name, flags | BindingFlags.Instance);
-                bool found = argument != null && (type.GetMethod(name, flags | BindingFlags.Instance, null, new[] { argument }, null) != null
-                    || (property != null && property.CanWrite));
-                if (!found && type.GetMethod(name, flags | BindingFlags.Instance, null, Type.EmptyTypes, null) == null)
-                    throw new FormatException(type.Name + " has no method or property " + name + " for this event");
-                evt.AddPersistentListener(target, name);
+                if (!call.EndsWith(")"))
+                    throw new FormatException("missing ')' in '" + call + "'");
+                if (type.GetMethod(name, flags | BindingFlags.Static, null, new[] { typeof(string) }, null) == null)
+                    throw new FormatException(type.Name + " has no static method " + name + "(string)");
+                evt.AddPersistentListener(type, name, Unquote(call.Substring(paren + 1, call.Length - paren - 2).Trim()));
+                return;
             }
+            Component target = _objects.Select(o => o.GetComponent(type)).FirstOrDefault(c => c != null);
+            if (target == null)
+                throw new FormatException("no " + type.Name + " in this prefab for " + call);
+            PropertyInfo property = argument == null ? null : type.GetProperty(name, flags | BindingFlags.Instance);
+            bool found = argument != null && (type.GetMethod(name, flags | BindingFlags.Instance, null, new[] { argument }, null) != null
+                || (property != null && property.CanWrite));
+            if (!found && type.GetMethod(name, flags | BindingFlags.Instance, null, Type.EmptyTypes, null) == null)
+                throw new FormatException(type.Name + " has no method or property " + name + " for this event");
+            evt.AddPersistentListener(target, name);
         }
 
         /// <summary>Splits at the separators outside quotes and brackets; the parts are trimmed.</summary>
@@ -399,15 +380,10 @@ namespace UnityEngine
             for (int i = 0; i < text.Length; i++)
             {
                 char c = text[i];
-                if (quoted)
-                {
-                    if (c == '\\')
-                        i++;
-                    else if (c == '"')
-                        quoted = false;
-                }
-                else if (c == '"')
-                    quoted = true;
+                if (c == '"')
+                    quoted = !quoted;
+                else if (quoted)
+                    continue;
                 else if (c == '(' || c == '[' || c == '{')
                     depth++;
                 else if (c == ')' || c == ']' || c == '}')
@@ -430,24 +406,12 @@ namespace UnityEngine
             return parts;
         }
 
-        /// <summary>A "quoted" string loses its quotes; \" \\ and \n inside it are a quote, a backslash and a new line.</summary>
+        /// <summary>A "quoted" string loses its quotes.</summary>
         private static string Unquote(string value)
         {
             if (value.Length < 2 || value[0] != '"' || value[value.Length - 1] != '"')
                 return value;
-            var text = new System.Text.StringBuilder();
-            for (int i = 1; i < value.Length - 1; i++)
-            {
-                char c = value[i];
-                if (c == '\\' && i + 1 < value.Length - 1)
-                {
-                    c = value[++i];
-                    if (c == 'n')
-                        c = '\n';
-                }
-                text.Append(c);
-            }
-            return text.ToString();
+            return value.Substring(1, value.Length - 2);
         }
 
         /// <summary>A type of that kind by simple or full name, from every loaded assembly.</summary>

@@ -44,15 +44,16 @@ namespace UnityEngine
 
         public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
 
-        /// <summary>True when a and b differ by less than a tiny tolerance relative to their size.</summary>
+        /// <summary>True when a and b are within a millionth of each other (the callers compare values near 1).</summary>
         public static bool Approximately(float a, float b)
         {
-            return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
+            return Math.Abs(a - b) < 1e-6f;
         }
 
         /// <summary>
-        /// Eases current toward target like a critically damped spring that takes about smoothTime
-        /// seconds, at most maxSpeed per second, over this frame's Time.deltaTime.
+        /// Moves current toward target by this frame's share of the gap, so that it covers most of the gap in
+        /// about smoothTime seconds and slows as it nears, at most maxSpeed per second and never past target.
+        /// currentVelocity is set to the speed of this frame's move, for the caller to keep.
         /// </summary>
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed)
         {
@@ -61,23 +62,16 @@ namespace UnityEngine
             {
                 return current;
             }
-            smoothTime = Math.Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime;
-            float k = omega * dt;
-            float decay = 1f / (1f + k + 0.48f * k * k + 0.235f * k * k * k);
-            float maxChange = maxSpeed * smoothTime;
-            float change = Clamp(current - target, -maxChange, maxChange);
-            float goal = current - change;
-            float temp = (currentVelocity + omega * change) * dt;
-            currentVelocity = (currentVelocity - omega * temp) * decay;
-            float result = goal + (change + temp) * decay;
-            // Don't pass the real target.
-            if ((target - current > 0f) == (result > target))
+            // A third of smoothTime per e-fold: about 95% of the gap is covered in smoothTime.
+            float gap = target - current;
+            currentVelocity = Clamp(gap * 3f / smoothTime, -maxSpeed, maxSpeed);
+            float step = currentVelocity * dt;
+            if (Math.Abs(step) >= Math.Abs(gap))
             {
-                result = target;
                 currentVelocity = 0f;
+                return target;
             }
-            return result;
+            return current + step;
         }
     }
 }

@@ -7,13 +7,13 @@ using System.Linq;
 namespace UnityEngine
 {
     /// <summary>
-    /// Loads assets by path (no extension) under Resources/: .prefab layouts give a GameObject, .json/.txt a
-    /// TextAsset, .png/.jpg a Sprite, .wav/.mp3/.ogg an AudioClip, .anim an AnimationClip. Each file is read
-    /// once; later loads give the same object.
+    /// Loads assets by path (no extension) under Resources/: .prefab layouts give a GameObject, .json a
+    /// TextAsset, .png a Sprite, .wav an AudioClip, .anim an AnimationClip. Each file is read once; later
+    /// loads give the same object.
     /// </summary>
     public static class Resources
     {
-        private static readonly string[] Extensions = { ".prefab", ".json", ".txt", ".png", ".jpg", ".wav", ".mp3", ".ogg", ".anim" };
+        private static readonly string[] Extensions = { ".prefab", ".json", ".png", ".wav", ".anim" };
         private static readonly Dictionary<string, Object> Cache = new Dictionary<string, Object>();
 
         internal static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
@@ -68,16 +68,12 @@ namespace UnityEngine
                         throw;
                     }
                 case ".json":
-                case ".txt":
                     asset = new TextAsset(File.ReadAllText(file));
                     break;
                 case ".png":
-                case ".jpg":
                     asset = new Sprite();
                     break;
                 case ".wav":
-                case ".mp3":
-                case ".ogg":
                     asset = new AudioClip();
                     break;
                 default:

@@ -4,8 +4,6 @@ namespace UnityEngine
     /// <summary>How AddForce changes the velocity.</summary>
     public enum ForceMode
     {
-        Force,
-        Acceleration,
         Impulse,
         VelocityChange
     }
@@ -18,31 +16,15 @@ namespace UnityEngine
     {
         public Vector3 velocity { get; set; }
 
-        public float mass { get; set; } = 1f;
-
         /// <summary>Off unless a layout or the code sets it: nothing stops a falling body.</summary>
         public bool useGravity { get; set; }
 
         public bool isKinematic { get; set; }
 
-        /// <summary>Force and Acceleration act over one fixed step; Impulse and VelocityChange at once.</summary>
+        /// <summary>Both modes change the velocity at once; every body has mass 1, so an impulse is a velocity change.</summary>
         public void AddForce(Vector3 force, ForceMode mode)
         {
-            switch (mode)
-            {
-                case ForceMode.Force:
-                    velocity += force * (Time.fixedDeltaTime / mass);
-                    break;
-                case ForceMode.Acceleration:
-                    velocity += force * Time.fixedDeltaTime;
-                    break;
-                case ForceMode.Impulse:
-                    velocity += force * (1f / mass);
-                    break;
-                default:
-                    velocity += force;
-                    break;
-            }
+            velocity += force;
         }
     }
 }

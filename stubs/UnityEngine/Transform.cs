@@ -6,8 +6,7 @@ namespace UnityEngine
     /// <summary>The space a rotation is given in.</summary>
     public enum Space
     {
-        World,
-        Self
+        World
     }
 
     /// <summary>
@@ -79,13 +78,10 @@ namespace UnityEngine
             return rotation * direction;
         }
 
+        /// <summary>Turns about the world axes.</summary>
         public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo)
         {
-            Quaternion turn = Quaternion.Euler(xAngle, yAngle, zAngle);
-            if (relativeTo == Space.Self)
-                localRotation = m_LocalRotation * turn;
-            else
-                rotation = turn * rotation;
+            rotation = Quaternion.Euler(xAngle, yAngle, zAngle) * rotation;
         }
 
         /// <summary>Turns the forward axis toward the point, with up toward worldUp.</summary>
