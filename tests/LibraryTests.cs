@@ -65,7 +65,7 @@ public class LibraryTests : GameTestBase
         AudioSource managerSource = sounds.GetComponent<AudioSource>();
         window.Open();
         Assert.True(managerSource.isPlaying);
-        Engine.Run(1.1f);
+        Do("wait 1.1");
         Assert.False(managerSource.isPlaying);
         window.Close();
         Assert.True(managerSource.isPlaying);
