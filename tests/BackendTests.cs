@@ -44,15 +44,22 @@ public class BackendTests : GameTestBase
         return Regex.Matches(_log.ToString(), "RESPONSE ---").Count;
     }
 
-    /// <summary>Steps frames until done (answers arrive in real time), for at most 10 s.</summary>
+    /// <summary>
+    /// Steps frames until done, for at most 10 s. As the start's wait, it steps a frame only once no answer is on
+    /// its way, so a test steps the same frames on every run however long the server takes.
+    /// </summary>
     static void StepUntil(Func<bool> done)
     {
         DateTime deadline = DateTime.UtcNow.AddSeconds(10);
         while (!done())
         {
+            while (WWW.inFlight > 0)
+            {
+                Assert.True(DateTime.UtcNow < deadline, "timed out waiting for the server");
+                Thread.Sleep(1);
+            }
             Assert.True(DateTime.UtcNow < deadline, "timed out");
             Engine.Step();
-            Thread.Sleep(1);
         }
     }
 
@@ -186,7 +193,7 @@ public class BackendTests : GameTestBase
     }
 
     [Fact]
-    public void M9_LeaderboardWindowShowsTheServersBestScores_CloseReturnsToThePreviousState()
+    public void M9_LeaderboardWindowShowsTheServersBestScores_OpensAgainAfterTheCharacterScreen_CloseReturnsToThePreviousState()
     {
         // Two rounds already on the server, played by this device's player.
         DataTransfer db = Wake();
@@ -210,11 +217,19 @@ public class BackendTests : GameTestBase
         Assert.Equal("Blobsy", Icon(window.Entries[1]));
         Assert.Equal(1, window.GetComponentInChildren<CanvasGroup>().alpha);
 
-        // Closing the window returns to the state before it opened: the map.
-        window.GetComponent<RalraRix.UI.WindowBase>().Close();
+        // Left through the character screen, it opens again.
+        var windowBase = window.GetComponent<RalraRix.UI.WindowBase>();
+        Assert.Equal("clicked CharacterButton", Do("click CharacterButton"));
         Do("wait 2");
-        Assert.False(window.GetComponent<RalraRix.UI.WindowBase>().IsOpen);
-        Assert.True(UnityEngine.Object.FindObjectOfType<EndlessMapWindow>().GetComponent<RalraRix.UI.WindowBase>().IsOpen);
+        Assert.False(windowBase.IsOpen);
+        Assert.Equal("clicked LeaderBoardButton", Do("click LeaderBoardButton"));
+        Assert.True(windowBase.IsOpen);
+
+        // Closing the window returns to the state before it opened: the character screen.
+        windowBase.Close();
+        Do("wait 2");
+        Assert.False(windowBase.IsOpen);
+        Assert.Contains("CharacterSelector", Do("show"));
         AssertNoErrors();
     }
 

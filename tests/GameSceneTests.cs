@@ -678,7 +678,7 @@ public class GameSceneTests : GameTestBase
             Do("wait 5");
             var sent = Assert.Single(server.Scores);
             Assert.Equal(new[] { score.ToString(), "1", "ENDLESS", "Blobsy" }, new[] { sent["score"], sent["wave"], sent["gametype"], sent["charid"] });
-            Assert.Contains(server.Events, e => e["eventtype"] == "GAMEPLAY OVER");
+            Assert.Contains(server.Events, e => e["gameaction"] == "NEWEVENT" && e["eventtype"] == "GAMEPLAY OVER");
         }
     }
 

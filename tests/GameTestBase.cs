@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using Xunit;
 
 // The engine's state and SlimeTools' services are process-wide, so the tests run one at a time.
@@ -23,6 +24,8 @@ public abstract class GameTestBase : IDisposable
         Environment.SetEnvironmentVariable("DATATRANSFER_SERVER", "127.0.0.1:9");
         Engine.Reset();
         ResetServices();
+        // A test that sets the next ad's result and shows no ad leaves it set; each test starts with the ads skipped.
+        Advertisement.NextResult = ShowResult.Skipped;
         Host.RegisterScenes();
     }
 

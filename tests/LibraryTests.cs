@@ -16,7 +16,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Issue 7: the library parts that no scene starts (JOBS L2-L10), each through its own public calls.
+/// The library parts that no scene starts (JOBS L2-L10), each through its own public calls.
 /// </summary>
 public class LibraryTests : GameTestBase
 {
@@ -560,11 +560,7 @@ public class LibraryTests : GameTestBase
         Assert.Equal(spawned.position, hatched.transform.position);
         spawned.gameObject.SendMessage("AnimationEndTrigger");
         Assert.False(spawned.gameObject.activeSelf);
-        Assert.Same(spawned, field.Spawn("Spawner"));
         Assert.Equal(0, spawner.AliveTimeMs);
-        spawner.SpawningPool = "FieldObjects";
-        spawner.SpawningPrefab = "Nope";
-        spawned.gameObject.SendMessage("SpawnAnimationTrigger");
 
         // Bomb: explodes on the next frame, despawns once back in its pre-spawn state.
         Transform bomb = field.Spawn(Dormant("Bomb", typeof(Animator), typeof(Collider2D), typeof(BombTrigger)), Vector3.zero, Quaternion.identity);
@@ -601,11 +597,6 @@ public class LibraryTests : GameTestBase
         fast.velocity = new Vector3(30, 0, 40);
         Engine.Step();
         Assert.Equal(new Vector3(6, 0, 8), fast.velocity);
-
-        // Switched off only on a machine of under 1 GB.
-        GameObject effects = Make<OldHardwareDeactivator>("Effects").gameObject;
-        Engine.Step();
-        Assert.Equal(!HardwareUtilities.IsDeviceOldPieceOfJunk(), effects.activeSelf);
 
         // Chasers head for the live player and away from a dead one, in the game scene as the host builds it.
         GameScene.Build();

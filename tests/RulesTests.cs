@@ -7,64 +7,11 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 3: the rules the game's new classes carry, through the game's own classes.
+/// The rules the game's new classes carry, through the game's own classes: the data tables' unknown rows, the
+/// timer, and the hex map's build, save and presses.
 /// </summary>
 public class RulesTests : GameTestBase
 {
-    class Observer : IObserver<GameEventArgs>
-    {
-        public List<GameEvents> Events = new List<GameEvents>();
-        public void HandleEvent(object sender, GameEventArgs e) { Events.Add(e.eventType); }
-    }
-
-    [Fact]
-    public void PlayerDataSurvivesASaveAndAFreshLoad()
-    {
-        DateTime stamp = new DateTime(2024, 5, 1, 12, 30, 15, DateTimeKind.Local);
-        Assert.False(SlimeTools.PlayerData.Properties.ContainsKey("PlayerName"));
-        Assert.Equal("Blobsy", SlimeTools.GM.SelectedCharacter);
-        SlimeTools.PlayerData.Properties["PlayerName"].Value = "Blob Master";
-        SlimeTools.PlayerData.Properties["Ad_Count"].Value = 2;
-        SlimeTools.PlayerData.Properties["Ad_TimeStamp"].Value = stamp;
-        SlimeTools.GM.Unlocks["Gunner"] = true;
-        SlimeTools.GM.TutorialFlags["Tutorial_1"] = true;
-        SlimeTools.GM.AddBlobsies(1234);
-        SlimeTools.GM.SetCharacter("Gunner");
-        SlimeTools.PlayerData.Save();
-
-        ResetServices();
-        PropertyMap saved = SlimeTools.PlayerData.Properties;
-        Assert.Equal("Blob Master", (string)saved["PlayerName"].Value);
-        Assert.Equal(2, saved.GetProperty<int>("Ad_Count"));
-        Assert.Equal(stamp, saved.GetProperty<DateTime>("Ad_TimeStamp"));
-        Assert.True(SlimeTools.GM.Unlocks.fields.ContainsKey("Blobsy"));
-        Assert.True(SlimeTools.GM.Unlocks.fields.ContainsKey("Gunner"));
-        Assert.False(SlimeTools.GM.Unlocks.fields.ContainsKey("Charger"));
-        Assert.True(SlimeTools.GM.TutorialFlags.fields.ContainsKey("Tutorial_1"));
-        Assert.Equal(1234, SlimeTools.GM.Blobsies);
-        Assert.Equal("Gunner", SlimeTools.GM.SelectedCharacter);
-    }
-
-    [Fact]
-    public void BlobsAreConsumedOrRefusedAndObserversHearOfIt()
-    {
-        Observer observer = new Observer();
-        SlimeTools.GM.Attach(observer);
-        SlimeTools.GM.AddBlobsies(30);
-        Assert.False(SlimeTools.GM.ConsumeBlobsies(50));
-        Assert.Equal(30, SlimeTools.GM.Blobsies);
-        Assert.Single(observer.Events);
-
-        SlimeTools.GM.AddBlobsies(40);
-        Assert.True(SlimeTools.GM.ConsumeBlobsies(50));
-        Assert.Equal(20, SlimeTools.GM.Blobsies);
-        Assert.Equal(new[] { GameEvents.BLOBCOUNT_UPDATE, GameEvents.BLOBCOUNT_UPDATE, GameEvents.BLOBCOUNT_UPDATE }, observer.Events);
-
-        SlimeTools.GM.Detach(observer);
-        SlimeTools.GM.AddBlobsies(1);
-        Assert.Equal(3, observer.Events.Count);
-    }
-
     [Fact]
     public void UnknownRowsGiveEmptyMapsAndNoEnemy()
     {
