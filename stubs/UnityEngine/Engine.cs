@@ -71,11 +71,9 @@ namespace UnityEngine
             RunStarts();
             Broadcast("Update");
             RunCoroutines();
-            foreach (GameObject go in objects.ToArray())
-                if (go.isLive)
-                    foreach (Animator animator in go.components.OfType<Animator>().ToArray())
-                        if (animator.enabled)
-                            animator.Advance(Time.deltaTime);
+            foreach (Animator animator in Behaviours<Animator>())
+                if (animator.enabled && animator.gameObject.isLive)
+                    animator.Advance(Time.deltaTime);
             Broadcast("LateUpdate");
             RunDestroyQueue();
 
@@ -88,7 +86,7 @@ namespace UnityEngine
             if (QuitRequested && !s_QuitSent)
             {
                 s_QuitSent = true;
-                foreach (MonoBehaviour mb in Behaviours())
+                foreach (MonoBehaviour mb in Behaviours<MonoBehaviour>())
                     if (mb.gameObject.isLive)
                         Send(mb, "OnApplicationQuit", null);
             }
@@ -132,19 +130,19 @@ namespace UnityEngine
                 Activate(child.gameObject);
         }
 
-        /// <summary>The MonoBehaviours of the scene objects, as they are now.</summary>
-        static List<MonoBehaviour> Behaviours()
+        /// <summary>The behaviours of that type on the live scene objects, as they are now.</summary>
+        static List<T> Behaviours<T>() where T : Behaviour
         {
-            var list = new List<MonoBehaviour>();
+            var list = new List<T>();
             foreach (GameObject go in objects.ToArray())
                 if (go.isLive)
-                    list.AddRange(go.components.OfType<MonoBehaviour>());
+                    list.AddRange(go.components.OfType<T>());
             return list;
         }
 
         static void RunStarts()
         {
-            foreach (MonoBehaviour mb in Behaviours())
+            foreach (MonoBehaviour mb in Behaviours<MonoBehaviour>())
             {
                 if (!mb.started && mb.isRunning)
                 {
@@ -156,7 +154,7 @@ namespace UnityEngine
 
         static void Broadcast(string message)
         {
-            foreach (MonoBehaviour mb in Behaviours())
+            foreach (MonoBehaviour mb in Behaviours<MonoBehaviour>())
                 if (mb.started && mb.isRunning)
                     Send(mb, message, null);
         }
