@@ -395,7 +395,7 @@ public class NavigationUI : MonoBehaviour, IObserver<GameEventArgs>
 
   /// <summary>
   /// Resets the ad count to 3 when there is no timestamp or more than 2 hours have passed since the
-  /// last rewarded ad; otherwise it loads the saved count.
+  /// last rewarded ad; otherwise it loads the saved count. The ad button is dimmed while no charges remain.
   /// </summary>
   private void CanWatchAdds()
   {
@@ -427,6 +427,7 @@ public class NavigationUI : MonoBehaviour, IObserver<GameEventArgs>
       properties[ "Ad_Count" ].Value = AddCount;
       SlimeTools.PlayerData.Save();
     }
+    AdButtonCG.alpha = AddCount < 1 ? 0.5f : 1f;
   }
 
   public void AddButtonPress()

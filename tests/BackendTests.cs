@@ -161,6 +161,8 @@ public class BackendTests : GameTestBase
             Assert.Equal((13 - place) * 1000, row["SCORE"].AsInt);
             Assert.Equal(place % 2 == 1 ? "Gunner" : "Blobsy", (string)row["CHARACTER"]);
         }
+        // A later call gives at once the board that is in, while it fetches a fresh one.
+        Send(() => Assert.Equal(received, db.GetLeaderboard("ENDLESS")));
 
         received = null;
         db.FetchLeaderboard("OTHER");

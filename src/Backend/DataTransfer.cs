@@ -464,9 +464,11 @@ namespace Backend
       if(TransferInProgress){
          return string.Empty;
       }
+      string held = leaderboard;
+      bool available = leaderboard_available;
       FetchLeaderboard(gametype);
-      if(leaderboard_available){
-         return leaderboard;
+      if(available){
+         return held;
       }
       else{
          return string.Empty;
@@ -519,6 +521,7 @@ namespace Backend
          }else if(action=="STATSCHK"){
          }
       }
+      response.Dispose();
       TransferInProgress = false;
     }
     

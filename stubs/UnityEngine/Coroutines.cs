@@ -109,7 +109,7 @@ namespace UnityEngine
     }
 
     /// <summary>An HTTP POST of a form, started at once; a coroutine that yields it resumes when the answer is in.</summary>
-    public class WWW : YieldInstruction
+    public class WWW : YieldInstruction, IDisposable
     {
         static readonly HttpClient Client = new HttpClient();
         static int s_InFlight;
@@ -152,5 +152,10 @@ namespace UnityEngine
 
         /// <summary>Null on success, else what went wrong.</summary>
         public string error { get { return m_Done ? m_Error : null; } }
+
+        /// <summary>Releases the request, as Unity's WWW does (the stand-in holds nothing once the answer is in).</summary>
+        public void Dispose()
+        {
+        }
     }
 }
