@@ -75,13 +75,17 @@ public class BigGreenBehaviour : EnemyBehavior
 
         var behav = anim.GetBehaviour<AnimatorStateDelegates>();
         if( null != behav )
+        {
+            // A pooled boss spawns again on the same animator, so the handler is added only once.
+            behav.StateExit -= LaughDone;
             behav.StateExit += LaughDone;
+        }
         
         if( player == null )
         {
             Debug.LogWarning( "Could not find player" );
             // Fallback area of 10 by 8 world units around the origin when no player exists.
-            MovementBounds = new Bounds( Vector3.zero, new Vector3( 10.0f, 8.0f ) );
+            MovementBounds = new Bounds( Vector3.zero, new Vector3( 10.0f, 0.0f, 8.0f ) );
         }
         else 
         {
@@ -89,7 +93,7 @@ public class BigGreenBehaviour : EnemyBehavior
             if( !Physics.Raycast( play, out hit, 10000000000000000000f, 1 << LayerMask.NameToLayer( "Touch" ) ) )
             {
                 Debug.LogWarning( "Could not find touch layer" );
-                MovementBounds = new Bounds( player.transform.position, new Vector3( 10.0f, 8.0f ) );
+                MovementBounds = new Bounds( player.transform.position, new Vector3( 10.0f, 0.0f, 8.0f ) );
             }
             else 
             {
@@ -278,7 +282,10 @@ public class BigGreenBehaviour : EnemyBehavior
         {
             if( SpawnIntervalTimer.Tick( Time.deltaTime ) ) 
             {
-                if( Turning )
+                if( player == null ) player = GameObject.FindGameObjectWithTag( "Player" );
+
+                // With no player to face yet it walks on until one is found.
+                if( Turning || player == null )
                 {
                     MovementLogic();
                     return;
@@ -304,7 +311,7 @@ public class BigGreenBehaviour : EnemyBehavior
                 MovementLogic();
             }
         }
-        else
+        else if( player != null )
         {
             // With no timer running the boss only turns in place toward the player.
             var dir = (player.transform.position - this.transform.position).normalized;

@@ -43,7 +43,7 @@ public class BlueEnemy : EnemyBehavior
 			// Crossing the direction to the player with up gives a sideways tangent, so the enemy
 			// orbits; flipping it reverses the orbit direction.
 			Vector3 cw = Vector3.Cross (homeDiff, Vector3.up);
-			if (!CounterClockwise) {
+			if (CounterClockwise) {
 				cw = -cw;
 			}
 

@@ -41,9 +41,6 @@ public class GreenEnemy : EnemyBehavior
 			anim.SetBool (hDash, false);
 			anim.SetBool (hShield, true);
 		}
-		// Spawn runs twice; the second run calls SetStats again and replays the animator reset,
-		// which clears the Shield flag set just above.
-		base.Spawn (properties);
 		dashed = false;
 		dashing = false;
 		DashBullet = null;

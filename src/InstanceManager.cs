@@ -88,6 +88,10 @@ public class InstanceManager
             }
 
         }
+        else if (!Prefabs[EditorID])
+        {
+            return null;
+        }
 		
         // Instances come from the pool and may be reused, so Spawn(map) must reset each one.
         Transform trans = PathologicalGames.PoolManager.Pools["Enemies"].Spawn(Prefabs[EditorID], position, Quaternion.identity);
@@ -130,6 +134,10 @@ public class InstanceManager
             }
 
         }
+        else if (!Prefabs[EditorID])
+        {
+            return null;
+        }
 		
 		Transform trans = PathologicalGames.PoolManager.Pools["Projectiles"].Spawn(Prefabs[EditorID], position, Quaternion.identity);
 		Projectile p = trans.GetComponent<Projectile>();
@@ -168,6 +176,10 @@ public class InstanceManager
                 return null;
             }
 
+        }
+        else if (!Prefabs[EditorID])
+        {
+            return null;
         }
 		Transform trans = PathologicalGames.PoolManager.Pools["Explosions"].Spawn(Prefabs[EditorID], position, Quaternion.identity);
 		Explosion e = trans.GetComponent<Explosion>();

@@ -145,6 +145,9 @@ public class RedEnemy : EnemyBehavior
                         // appends one per frame and the next slave removes one.
                         pursueTarget.MyPrevOscillation.RemoveAt(0);
                     }
+                    // The last slave's samples have no consumer, so only its latest 20 are kept.
+                    if (i == slaves.Count - 1 && slaves[i].MyPrevOscillation.Count > 20)
+                        slaves[i].MyPrevOscillation.RemoveAt(0);
                     slaves[i].RB.velocity = slaveMove;
                 }
             }
@@ -340,6 +343,7 @@ public class RedEnemy : EnemyBehavior
             if (myLeader != null)
             {
                 myLeader.BreakChain(this);
+                myLeader = null;
             }
             else if (slaves.Count > 0)
             {

@@ -503,6 +503,16 @@ public class GameSceneTests : GameTestBase
         Assert.Contains(chain, r => !r.IsCaptured && Flag(r, "Face"));
         if (caught == head)
             Assert.Single(chain, r => r != head && Flag(r, "Face"));
+
+        // A follower that touched the player has left its chain: catching it later splits no other (the last one, spawned last).
+        RedEnemy lead = (RedEnemy)Spawn("RedEnemy", new Vector3(0, 0, -12));
+        lead.ChildCount = 2;
+        Do("wait 0.5");
+        List<RedEnemy> second = All<RedEnemy>().Except(chain).ToList();
+        second[2].transform.position = Player.transform.position;
+        Do("wait 0.1");
+        second[2].TakeDamage(100, Vector3.forward);
+        Assert.Equal(new[] { lead }, second.Where(r => Flag(r, "Face")));
     }
 
     [Fact]
@@ -563,6 +573,18 @@ public class GameSceneTests : GameTestBase
         Vector3 barfed = boss.transform.position;
         Assert.True(WaitFor(() => Vector3.Distance(barfed, boss.transform.position) > 2, 5));
         Assert.True(WaitFor(() => All<EntitySpawner>().Length == 5, 10));
+
+        // With no tagged player at its spawn it walks the corners around the origin, its timer run out or not.
+        Player.gameObject.tag = "Untagged";
+        EnemyBehavior lone = Spawn("KingGreen", new Vector3(20, 0, 0));
+        Do("wait 6");
+        Assert.InRange(lone.transform.position.magnitude, 0, 7);
+
+        // An enemy whose prefab is missing spawns as null, the second time too.
+        RalraRix.Data.PropertyMap missing = new RalraRix.Data.PropertyMap();
+        missing["EditorID"].Value = "NoSuchEnemy";
+        Assert.Null(SlimeTools.IM.SpawnEnemy(missing, Vector3.zero));
+        Assert.Null(SlimeTools.IM.SpawnEnemy(missing, Vector3.zero));
     }
 
     /// <summary>An upgrade dropped as a cleared wave drops it, from height 10.</summary>
@@ -631,6 +653,13 @@ public class GameSceneTests : GameTestBase
         // Twelve bullets at 5 units/s from the hit point: those still inside the enemy hit it too.
         Assert.True(far.IsCaptured);
         Assert.InRange(All<Projectile>().Count(p => Math.Abs(p.CurrentLinearVelocity.magnitude - 5) < 0.1f), 1, 11);
+
+        // A missing bullet or effect prefab gives null, the second time too.
+        for (int i = 0; i < 2; i++)
+        {
+            Assert.Null(SlimeTools.IM.SpawnProjectile("NoSuchBullet", Vector3.zero));
+            Assert.Null(SlimeTools.IM.SpawnExplosion("NoSuchEffect", Vector3.zero));
+        }
     }
 
     [Fact]
