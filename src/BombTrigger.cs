@@ -60,7 +60,7 @@ public class BombTrigger : MonoBehaviour {
 		if (despawning) {
 			// Returns to the pool only after the animator has reached the pre-spawn state, so the
 			// explosion finishes playing first.
-			if (_animator.GetCurrentAnimatorStateInfo (0).nameHash == StateHash) {
+			if (_animator.GetCurrentAnimatorStateInfo (0).shortNameHash == StateHash) {
 				PoolManager.Pools ["FieldObjects"].Despawn (transform);
 			}
 		}

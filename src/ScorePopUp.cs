@@ -34,11 +34,14 @@ public class ScorePopUp : MonoBehaviour {
 	[ContextMenu("test")]
 	public void Test()
 	{
+		StopAllCoroutines();
 		StartCoroutine(ShowScoreText("wat"));
 	}
 
 	public void Show(string pop)
 	{
+		// A show still holding its text must not start the fade of this one.
+		StopAllCoroutines();
 		StartCoroutine(ShowScoreText(pop));
 	}
 	

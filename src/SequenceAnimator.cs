@@ -44,6 +44,9 @@ public class SequenceAnimator : MonoBehaviour {
         }
 
         /* SET DEFAULT FIRST ANIMATION */
+        // Enabled again after a stop, the sequence starts over from the first clip.
+        _CurrentAnimation = 0;
+        _NextQueued = false;
         if (_AnimationQueue[0]) {
             (this.GetComponent<Animation>())[_AnimationQueue[0].name].speed = AnimationSpeed;
             this.GetComponent<Animation>().Play(_AnimationQueue[0].name);

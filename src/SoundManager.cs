@@ -392,6 +392,7 @@ public class SoundManager : MonoBehaviour {
         AudioClip Ac = Clip(sd);
 
         if (null == Ac) {
+            ReleaseAudioSource(Instance);
             return null;
         }
 

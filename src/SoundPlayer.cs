@@ -47,7 +47,11 @@ public class SoundPlayer : MonoBehaviour {
 
     /* PLAYS A SOUND */
     public void PlaySound(string key) {
-        // Unknown keys do nothing; this method needs the lookup already built by Start.
+        // Unknown keys do nothing; like getsounds, this builds the lookup when Start has not run yet.
+        if(null == runTimeLookup) {
+            Start();
+        }
+
         if (runTimeLookup.ContainsKey(key)) {
 
             MultiSoundSlot Ms = runTimeLookup[key];

@@ -96,6 +96,9 @@ public class LibraryTests : GameTestBase
         sounds.ReleaseAudioSource(held);
         Assert.False(held.activeSelf);
         Assert.Null(SourceOn(caller));
+        // A request for a sound no collection holds keeps no source from the pool.
+        Assert.Null(sounds.RequestAudioSource(Sound("Enemy", "Nope"), caller));
+        Assert.False(held.activeSelf);
 
         // SoundPlayer: one of a key's sounds at random; unknown keys play nothing.
         SoundPlayer player = Make<SoundPlayer>("Enemy");
@@ -105,6 +108,10 @@ public class LibraryTests : GameTestBase
         Assert.Null(SourceOn(player.gameObject));
         player.PlaySound("Death");
         Assert.Contains(SourceOn(player.gameObject).clip.name, new[] { "Death", "Attack" });
+        // A fresh copy plays before its Start has run.
+        SoundPlayer copy = UnityEngine.Object.Instantiate(player.gameObject).GetComponent<SoundPlayer>();
+        copy.PlaySound("Death");
+        Assert.NotNull(SourceOn(copy.gameObject));
     }
 
     [Fact]
@@ -526,6 +533,11 @@ public class LibraryTests : GameTestBase
         Assert.True(animation.IsPlaying("B"));
         Do("wait 0.5");
         Assert.True(animation.IsPlaying("C"));
+        // Stopped and started again, it plays the sequence from the first clip.
+        actor.SetActive(false);
+        actor.SetActive(true);
+        Do("wait 1.2");
+        Assert.True(animation.IsPlaying("B"));
 
         GameObject idle = Make("Idle");
         idle.SetActive(false);

@@ -102,6 +102,11 @@ namespace UnityEngine
             return c;
         }
 
+        public void StopAllCoroutines()
+        {
+            Engine.StopCoroutines(this);
+        }
+
         /// <summary>Brings the messages up to date with the object's state: Awake, then OnEnable or OnDisable.</summary>
         internal void Refresh()
         {

@@ -164,9 +164,8 @@ namespace RalraRix.UI
 
 		public virtual void Toggle()
 		{
-			// ToggleBool flips even when a lock makes Open or Close return early. IsOpen holds the
-			// real state.
-			ToggleBool = !ToggleBool;
+			// Taken from IsOpen, the real state, so a toggle refused by a lock leaves no stale flag.
+			ToggleBool = !IsOpen;
 			if (ToggleBool)
 			{
 				Open();
