@@ -118,7 +118,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The state an Animator layer is in. As in Unity, nameHash and fullPathHash hash the layer-qualified
+    /// The state an Animator layer is in. As in Unity, nameHash hashes the layer-qualified
     /// name ("Base Layer.Run"), shortNameHash the state's own name ("Run").
     /// </summary>
     public struct AnimatorStateInfo
@@ -133,8 +133,6 @@ namespace UnityEngine
         }
 
         public int nameHash { get { return _fullPathHash; } }
-
-        public int fullPathHash { get { return _fullPathHash; } }
 
         public int shortNameHash { get { return _shortNameHash; } }
     }
