@@ -21,18 +21,17 @@ public class AnnoyingFlight : EffectBase
     //Override the flight pattern
     public override Vector3 Apply(Projectile p)
     {
-        // The direction flips only once Current passes waveHeight, but Current is one frame's
-        // step, so at normal frame rates it rarely gets there.
+        // The direction flips once the sideways speed built up in sine passes waveHeight.
         if(GoingUp)
         {
-            if (Current > waveHeight)
+            if (sine > waveHeight)
             {
                 GoingUp = false;
             }
         }
         else
         {          
-            if (Current < -waveHeight)
+            if (sine < -waveHeight)
             {              
                 GoingUp = true;
             }
@@ -47,6 +46,7 @@ public class AnnoyingFlight : EffectBase
         Vector3 cross = Vector3.Cross(p.CurrentLinearVelocity.normalized, Vector3.up);
 
         Current = (GoingUp ? 1.0f : -1.0f) * Time.deltaTime * oscillationSpeed;
+        sine += Current;
         calced += cross * Current;
         // The original vertical speed is kept.
         calced.y = y;

@@ -198,8 +198,8 @@ public class GameScreenUI : MonoBehaviour, IObserver<PlayerEventArgs>
             }
             results.ShowResults(totalScore, totalBlobs, GameSession.Current.SessionLevel, GameSession.Current.fetchRank(), GameSession.Current.ResetSession, "Results");
         }
-        // Camera distance is set to 25 after results, not restored from originalDist.
-        setDist.Distance = 25;
+        // Camera distance is restored after results.
+        setDist.Distance = originalDist;
     }
 
     private void UpdateSpecial(float value)
@@ -226,7 +226,7 @@ public class GameScreenUI : MonoBehaviour, IObserver<PlayerEventArgs>
     public void SetWaveNumber(uint generation, bool bounce = false)
     {
         //guard generation>1 bounce
-        if (generation > 1)
+        if (bounce && generation > 1)
         {
             iTween.PunchScale(Difficulty.gameObject, Vector3.one * 2, 0.5f);
         }

@@ -559,6 +559,7 @@ public class GameSession : MonoBehaviour, IObserver<PlayerEventArgs>, ISubject<G
 		DBConn.GamePlayInProgress = true;
 		
 		Score = 0;
+		Kills = 0;
 		
         _ui.UpdateScore(Score, false);
 		

@@ -65,8 +65,9 @@ public class HomingFlight : EffectBase
         calced.y = 0;
         float calcedMag = calced.magnitude;
 
-        // This direction still has its Y part, so the turn is not purely in the ground plane.
+        // The direction is flattened first, so the turn stays in the ground plane.
         Vector3 dir = toFollow.transform.position - p.transform.position;
+        dir.y = 0;
         dir.Normalize();
 
         // Level 10 and above turns 180 degrees per second; level 1 turns 18.

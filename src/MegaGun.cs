@@ -33,8 +33,9 @@ public class MegaGun : Slimegun
             //calculate the position for the projectile
             if (currentProjectile != null)
             {
-                Vector3 dir = (FirePos - Owner.transform.position).normalized;
+                Vector3 dir = FirePos - Owner.transform.position;
                 dir.y = 0;
+                dir.Normalize();
                 // Keeps the charging bullet 2 units in front of the owner in the aim direction.
                 currentProjectile.transform.position = Owner.transform.position + (dir * 2.0f) + (Vector3.up * 0.5f);
 
@@ -121,9 +122,19 @@ public class MegaGun : Slimegun
             anim.SetTrigger(hStop);
         }
 
-        InputHandler.Current.SceneTouchUp -= TriggerUp;
-        InputHandler.Current.SceneTouchDown -= TriggerDown;
-        InputHandler.Current.SceneTouchDrag -= Aim;
+        // A shot still charging is released, as when the player dies while charging.
+        if (firing)
+        {
+            firing = false;
+            Fire();
+        }
+
+        if (InputHandler.Current != null)
+        {
+            InputHandler.Current.SceneTouchUp -= TriggerUp;
+            InputHandler.Current.SceneTouchDown -= TriggerDown;
+            InputHandler.Current.SceneTouchDrag -= Aim;
+        }
     }
 
     public void Summon()
@@ -134,8 +145,9 @@ public class MegaGun : Slimegun
         // Self position
         Vector3 selfPos = Owner.transform.position;
         // Direction towards the target
-        Vector3 dir = (targetPos - selfPos).normalized;
+        Vector3 dir = targetPos - selfPos;
         dir.y = 0;
+        dir.Normalize();
         currentProjectile = (ChargeBullet)SlimeTools.IM.SpawnProjectile("ChargeBullet",
                                                        Owner.transform.position + dir + (Vector3.up * 0.5f));
     }
@@ -147,8 +159,9 @@ public class MegaGun : Slimegun
         // Self position
         Vector3 selfPos = Owner.transform.position;
         // Direction towards the target
-        Vector3 dir = (targetPos - selfPos).normalized;
+        Vector3 dir = targetPos - selfPos;
         dir.y = 0;
+        dir.Normalize();
 
         foreach (KeyValuePair<string, int> e in CurrentEffects)
         {

@@ -37,6 +37,7 @@ public class ResultsWindow2 : MonoBehaviour
     _rankText = BranoRix.Utilities.FindUtilities.SearchHierarchyForComponent<Text>(this.transform, "RankText");
     _blobsText = BranoRix.Utilities.FindUtilities.SearchHierarchyForComponent<Text>(this.transform, "BlobText");
     _blobImage = BranoRix.Utilities.FindUtilities.SearchHierarchyForComponent<Image>(this.transform, "ClearBlob");
+    _resultsText = BranoRix.Utilities.FindUtilities.SearchHierarchyForComponent<Text>(this.transform, "Header");
     _wb = GetComponent<WindowBase>();
     _menuBtn = BranoRix.Utilities.FindUtilities.SearchHierarchyForComponent<Button>(this.transform, "MainMenu");
     _retryBtn = FindUtilities.SearchHierarchyForComponent<Button>(this.transform, "Retry");
@@ -54,6 +55,8 @@ public class ResultsWindow2 : MonoBehaviour
     _rank = rank;
     _blobs = blobs;
     _retry = retryCallBack;
+    skip = false;
+    _resultsText.text = ResultLabel;
     _scoreText.text = "0";
     _waveText.text = "0";
     _rankText.text = string.Empty;
@@ -165,12 +168,13 @@ public class ResultsWindow2 : MonoBehaviour
       yield return new WaitForSeconds( 0.05f );
     }
     iTween.ScaleTo( _blobImage.gameObject, Vector3.one, 0.5f );
-    // After a skip, the score, wave and rank labels are set to their final values.
+    // After a skip, the score, wave, rank and blob labels are set to their final values.
     if( skip )
     {
       _scoreText.text = _score.ToString( "n0", CultureInfo.InvariantCulture );
       _waveText.text = _wave.ToString( "n0", CultureInfo.InvariantCulture );
       _rankText.text = _rank;
+      _blobsText.text = _blobs.ToString( "n0", CultureInfo.InvariantCulture );
     }
   }
 

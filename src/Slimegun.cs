@@ -33,10 +33,11 @@ public class Slimegun : Weapon
             if (Owner.Health > _healthDrain)
             {
                 var t = data.pointerCurrentRaycast.worldPosition;
-                var dir = (t - Owner.transform.position).normalized;
-                // Flattening after normalizing leaves a shorter vector when the tapped point is
-                // above or below the owner, so the spawn offset and aim shrink.
+                var dir = t - Owner.transform.position;
+                // Flattened before normalizing, so a point above or below the owner still gives a
+                // unit direction.
                 dir.y = 0;
+                dir.Normalize();
                 // Spawns one unit toward the target and half a unit up, away from the owner's own
                 // position.
                 MutantBullet e = (MutantBullet) SlimeTools.IM.SpawnProjectile("MutantBullet", Owner.transform.position + dir + Vector3.up * 0.5f);
@@ -73,7 +74,10 @@ public class Slimegun : Weapon
 
     public override void UnEquip()
     {
-        InputHandler.Current.SceneTouchDown -= Fire;
+        if (InputHandler.Current != null)
+        {
+            InputHandler.Current.SceneTouchDown -= Fire;
+        }
         base.UnEquip();
     }
 

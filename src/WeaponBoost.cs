@@ -32,6 +32,7 @@ public class WeaponBoost : MonoBehaviour, IPointerClickHandler
 
         if(t>5)
         {
+            used = true;
             Vanish();
         }
     }

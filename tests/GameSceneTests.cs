@@ -571,11 +571,11 @@ public class GameSceneTests : GameTestBase
         Object.Instantiate((GameObject)Resources.Load("Upgrades/" + upgrade), at + Vector3.up * 10, Quaternion.identity);
     }
 
-    /// <summary>Taps a clear spot; the new bullet.</summary>
-    Projectile Fire()
+    /// <summary>Taps a clear spot, or the point given; the new bullet.</summary>
+    Projectile Fire(string at = null)
     {
         List<Projectile> before = All<Projectile>().ToList();
-        Do("tap " + At(ClearAim()));
+        Do("tap " + (at ?? At(ClearAim())));
         return All<Projectile>().Single(p => !before.Contains(p));
     }
 
@@ -609,6 +609,24 @@ public class GameSceneTests : GameTestBase
         Assert.Null(Entry("Circle"));
         Assert.Equal(20, Session.Score);
         Assert.Equal(2, Session.Calculateblobs());
+
+        // AnnoyingFlight sways the shots across their line of flight, not off it.
+        Drop("AnnoyingFlight", new Vector3(3, 0, 3));
+        Do("tap AnnoyingFlight");
+        Projectile sway = Fire();
+        float heading = Bearing(sway.transform.position);
+        Do("wait 0.3");
+        Assert.Equal(heading, Bearing(sway.transform.position), 2f);
+
+        // Homing shots (level 10) turn toward an enemy below their flight height but keep their ground speed.
+        Slimegun gun = (Slimegun)Player.DefaultWeapon;
+        gun.CurrentEffects.Clear();
+        gun.CurrentEffects["HomingFlight"] = 10;
+        Spawn("Enemy", new Vector3(0, 0, -10));
+        Projectile homing = Fire("0 -10");
+        Do("wait 0.2");
+        Vector3 v = homing.CurrentLinearVelocity;
+        Assert.Equal(20f, new Vector3(v.x, 0, v.z).magnitude, 0.01f);
     }
 
     [Fact]
@@ -671,9 +689,17 @@ public class GameSceneTests : GameTestBase
     public void G12_RetryStartsAFreshRound_MainMenuGoesBackToTheMenu()
     {
         PlayFromSave(highScore: 50);
+        Drop("SpeedBoost", new Vector3(3, 0, 3));
+        Drop("Circle", new Vector3(-3, 0, 3));
+        Do("tap SpeedBoost");
+        Do("tap Circle");
         Do("tap 0 10");
         Die();
-        Do("wait 9");
+        // The up arrow skips the count-up to the final values.
+        Do("wait 5.2");
+        Do("key UpArrow");
+        Do("wait 0.1");
+        Assert.Equal("BlobText \"2\"", Entry("BlobText"));
         Assert.NotNull(Entry("Retry"));
         // A score that doesn't beat the high score leaves it.
         Assert.Contains("\"EndlessHighScore\":50", Save());
