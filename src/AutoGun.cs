@@ -105,10 +105,11 @@ public class AutoGun : Slimegun
         // Self position
         Vector3 selfPos = Owner.transform.position;
         // Direction towards the target
-        Vector3 dir = (targetPos - selfPos).normalized;
-        // Y is zeroed after normalizing, so aiming far up or down shortens the direction and the
+        Vector3 dir = targetPos - selfPos;
+        // Y is zeroed before normalizing, so aiming far up or down keeps a unit direction and
         // spawn offset.
         dir.y = 0;
+        dir.Normalize();
         MutantBullet p = (MutantBullet)SlimeTools.IM.SpawnProjectile("AutoGunBullet",
                                                        Owner.transform.position + dir + (Vector3.up * 0.5f));
         foreach (KeyValuePair<string, int> e in CurrentEffects)

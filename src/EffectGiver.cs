@@ -46,6 +46,7 @@ public class EffectGiver : MonoBehaviour, IPointerClickHandler
         // object is destroyed.
         if (t > 5.0f)
         {
+            used = true;
             Vanish();
         }
     }
