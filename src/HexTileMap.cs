@@ -130,7 +130,7 @@ public class HexTileMap : MonoBehaviour
         // by one tile so it covers from the first tile's edge.
         float length = Width * uFactor * 2 + uFactor;
         float height = TileSize * 3 / 2 * Heigth + 0.5f * TileSize;
-        Vector3 cpos = transform.position + new Vector3(length / 2, 0, -height / 2) - new Vector3(uFactor, 0, -TileSize);
+        Vector3 cpos = new Vector3(length / 2, 0, -height / 2) - new Vector3(uFactor, 0, -TileSize);
         // Only a BoxCollider is resized. OnPressed still needs some Collider on this object, or
         // GetComponent returns null.
         BoxCollider coll = GetComponent<Collider>() as BoxCollider;
@@ -698,6 +698,7 @@ public class HexTileMap : MonoBehaviour
             HexPoint[] meetings = new HexPoint[] { IsleCenter(2, 0), IsleCenter(2, 1) };
             HexPoint[] mins = new HexPoint[] { meetings[0], meetings[1] };
             HexPoint[] maxes = new HexPoint[] { meetings[0], meetings[1] };
+            bool joined = false;
             for (int ilsands = 0; ilsands < 2; ilsands++)
             {
                 int numCircles = UnityEngine.Random.Range(1, 4);
@@ -810,6 +811,7 @@ public class HexTileMap : MonoBehaviour
                 }
 
                 IsWorldConnected(thestart, ref disconnected);
+                joined = disconnected.Count == 0;
 
                 //if missing hexes repeat
                 if (disconnected.Count != 0)
@@ -853,7 +855,8 @@ public class HexTileMap : MonoBehaviour
                 }
             }
 
-            if (open.Count == 0)
+            // Islands still apart after the second pass, or no Start or Boss, make the whole map again.
+            if (open.Count == 0 || !joined || null == start || null == boss)
             {
                 continue;
             }

@@ -405,6 +405,9 @@ public class LibraryTests : GameTestBase
         battery.ActivityLevel = Intensity.High;
         battery.Step(2);
         Assert.Equal(88, battery.Remaining);
+        battery.ConsumptionModifier = 2;
+        battery.Step(1);
+        Assert.Equal(82, battery.Remaining);
         battery.Init(30);
         Assert.Equal(EnergyState.Tired, battery.State);
         battery.Step(100);
@@ -476,6 +479,16 @@ public class LibraryTests : GameTestBase
             Engine.Step();
         }
         Assert.True(Vector3.Distance(ik.Target.position, arm[2].position) < 0.1f);
+        // A bone that cannot turn (its tip already points at the target) hands the next step on.
+        arm[0].localRotation = Quaternion.identity;
+        arm[1].localRotation = Quaternion.AngleAxis(90, Vector3.up);
+        ik.Target.position = new Vector3(11.5f, 0f, 1f);
+        for (int i = 0; i < 40; i++)
+        {
+            ik.NextStep = true;
+            Engine.Step();
+        }
+        Assert.True(Vector3.Distance(ik.Target.position, arm[2].position) < 0.1f);
 
         // A constrained root (under its body) swings at most its limit about its green axis.
         List<Transform> stiff = Chain();
@@ -489,6 +502,16 @@ public class LibraryTests : GameTestBase
         for (int i = 0; i < 10; i++)
             result = CCD.IterateStep(stiff, constraints, new Vector3(2f, 0f, 0f), 0);
         Assert.InRange(Mathf.Acos(stiff[2].position.normalized.z) * Mathf.Rad2Deg, 5f, 10.5f);
+        // Swung aside to its limit, it still lifts toward a target above, as far as its red limit.
+        for (int i = 0; i < 10; i++)
+            CCD.IterateStep(stiff, constraints, new Vector3(2f, 1f, 0f), 0);
+        Assert.InRange(stiff[2].position.y, 0.2f, 0.36f);
+
+        // A turn inside limits of 0..10 is kept whole, about green and about red.
+        IKConstraint rest = Chain()[1].gameObject.AddComponent<IKConstraint>();
+        rest.GreenRotationMax = rest.RedRotationMax = 10;
+        foreach (Vector3 axis in new[] { Vector3.up, Vector3.right })
+            Assert.Equal(Quaternion.AngleAxis(5, axis), rest.ApplyConstraint(Quaternion.AngleAxis(5, axis)));
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using BranoRix.Utilities;
 using RalraRix.Data;
 using UnityEngine;
@@ -54,9 +55,10 @@ public class RulesTests : GameTestBase
     }
 
     // The hex map as a scene holds it: a collider, a Container child and the tile prefabs set in the Inspector.
-    static HexTileMap BuildMap()
+    static HexTileMap BuildMap(float x = 0f)
     {
         GameObject go = new GameObject("HexMap");
+        go.transform.position = new Vector3(x, 0f, 0f);
         go.AddComponent<BoxCollider>();
         new GameObject("Container").transform.SetParent(go.transform, false);
         HexTileMap map = go.AddComponent<HexTileMap>();
@@ -130,6 +132,11 @@ public class RulesTests : GameTestBase
         Assert.True(Press(map, 4f, -4f));
         Assert.False(Press(map, 30f, 30f));
         Assert.Equal(2, empty);
+        // A map placed away from the origin maps presses onto its tiles the same way.
+        map = BuildMap(5f);
+        map.OnTilePressedEvent = n => pressed = n;
+        Assert.True(Press(map, t1.x + 5f, t1.z));
+        Assert.Equal("Tutorial1", pressed.TargetMapName);
 
         // A valid save is loaded as it is: the cleared tile is visited, its neighbour open.
         SaveMap(Node(0, 0, HexNode.Type.Start), Node(1, 0, HexNode.Type.Passable, "A", true),
@@ -159,6 +166,30 @@ public class RulesTests : GameTestBase
             save();
             BuildMap();
             Assert.Equal(21, SavedMap().SerializedMapData.Count);
+        }
+
+        // Grown two-island maps have a Start that reaches every tile.
+        IslandMap islands = new GameObject("Islands").AddComponent<IslandMap>();
+        islands.Islands = 2;
+        islands.Heigth = 6;
+        islands.MaxHexes = 1000;
+        for (int i = 0; i < 400; i++)
+        {
+            islands.Width = 8 + i % 2 * 8;
+            Assert.Equal(0, islands.Unreached());
+        }
+    }
+
+    // The map's generator, as a world other than the tutorial grows it.
+    class IslandMap : HexTileMap
+    {
+        public int Unreached()
+        {
+            Hexes.Clear();
+            SolvePathAlgorithm1();
+            Dictionary<HexPoint, HexNode> rest = new Dictionary<HexPoint, HexNode>();
+            IsWorldConnected(Hexes.Values.Single(n => n.TileType == HexNode.Type.Start), ref rest);
+            return rest.Count;
         }
     }
 }

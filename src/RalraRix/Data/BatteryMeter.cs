@@ -48,22 +48,22 @@ namespace RalraRix.Data
             switch (_intensity)
             {
                 case Intensity.Charging:
-                    // Charging is the only case that applies a modifier.
+                    // Charging applies the recovery modifier, the drains below the consumption one.
                     _energy = Mathf.Clamp(_energy + (seconds * _recoveryRate*_recoveryMod), 0, 100);
                     break;
 
                 case Intensity.Low:
-                    _energy = Mathf.Clamp(_energy - (seconds * _consumptionRate), 0, 100);
+                    _energy = Mathf.Clamp(_energy - (seconds * _consumptionRate*_consumptionMod), 0, 100);
                     break;
 
                 case Intensity.Moderate:
                     // Moderate drains twice and High three times the Low rate. With rate 1 over 2
                     // seconds, Low takes 2, Moderate 4 and High 6.
-                    _energy = Mathf.Clamp(_energy - (seconds*2) * _consumptionRate, 0, 100);
+                    _energy = Mathf.Clamp(_energy - (seconds*2) * _consumptionRate*_consumptionMod, 0, 100);
                     break;
 
                 case Intensity.High:
-                    _energy = Mathf.Clamp(_energy - (seconds*3) * _consumptionRate, 0, 100);
+                    _energy = Mathf.Clamp(_energy - (seconds*3) * _consumptionRate*_consumptionMod, 0, 100);
                     break;
 
 

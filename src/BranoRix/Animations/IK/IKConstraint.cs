@@ -113,8 +113,8 @@ namespace BranoRix.Animations.IK {
 			}
 		
 			// Reached when the projected swing is about zero while blue has still moved off its
-			// rest direction, so the requested angle is dropped here.
-			return Quaternion.identity;
+			// rest direction (about the other axis only), so the request is clamped as from rest.
+			return Quaternion.AngleAxis(Mathf.Clamp( angle, min, max ),rotAxis);
 		}
 		
 		/// <summary>
@@ -154,7 +154,7 @@ namespace BranoRix.Animations.IK {
 			if(!Mathf.Approximately(aCurStep, 1.0f))
 			{
 				float angCurStep = Mathf.Acos( aCurStep ) * Mathf.Rad2Deg;
-				float signo = Vector3.Dot(iniRedVec, Vector3.Cross(p1,iniGreenVec));
+				float signo = Vector3.Dot(iniRedVec, Vector3.Cross(iniBlueVec,p1));
 				// Positive angle (rot left) or negative angle (rot right)
 				angCurStep *= (signo > 0.0f) ? 1.0f : -1.0f;
 				if(angCurStep > RedRotationMax)
@@ -182,7 +182,7 @@ namespace BranoRix.Animations.IK {
 			if(!Mathf.Approximately(bCurStep, 1.0f))
 			{
 				float angCurStep = Mathf.Acos( bCurStep ) * Mathf.Rad2Deg;
-				float signo = Vector3.Dot(iniRedVec, Vector3.Cross(p2,iniRedVec));
+				float signo = Vector3.Dot(iniGreenVec, Vector3.Cross(iniBlueVec,p2));
 				// Positive angle (rot left) or negative angle (rot right)
 				angCurStep *= (signo > 0.0f) ? 1.0f : -1.0f;
 				if(angCurStep > GreenRotationMax)

@@ -206,7 +206,7 @@ namespace BranoRix.Animations.IK {
 					{
 					case CCD.CCDResult.Failure:
 						Logger.Log(Logger.Channel.Dralator, "No solution in "+MaxIterations);
-						return;
+						break;
 					case CCD.CCDResult.Processing:
 						MaxIterations++;
 						continue;
