@@ -13,7 +13,7 @@ namespace UnityEngine
     {
         private Dictionary<int, bool> _bools = new Dictionary<int, bool>();
         private HashSet<int> _triggers = new HashSet<int>();
-        private Dictionary<int, string> _states = new Dictionary<int, string>();
+        private Dictionary<int, int> _states = new Dictionary<int, int>();
         /// <summary>State machine behaviours; they get the enter and exit of every state.</summary>
         [SerializeField]
         private List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
@@ -22,7 +22,7 @@ namespace UnityEngine
         private List<AnimationClip> states = new List<AnimationClip>();
         private AnimationClip _playing;
         private float _playTime;
-        private string _cameFrom;
+        private int _cameFrom;
 
         /// <summary>A stable hash of a parameter or state name (FNV-1a).</summary>
         public static int StringToHash(string name)
@@ -57,8 +57,8 @@ namespace UnityEngine
             if (_states.ContainsKey(layer))
                 foreach (var b in behaviours)
                     b.OnStateExit(this, info, layer);
-            _states.TryGetValue(layer, out _cameFrom);
-            _states[layer] = stateName;
+            _cameFrom = info.shortNameHash;
+            _states[layer] = StringToHash(stateName);
             _playing = states.Find(c => c.name == stateName);
             _playTime = 0f;
             info = GetCurrentAnimatorStateInfo(layer);
@@ -97,12 +97,9 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            string name;
-            if (!_states.TryGetValue(layerIndex, out name) || name == null)
-                return new AnimatorStateInfo(0, 0);
-            // Layer 0 is named as Unity names it; the stand-in has no other layers' names.
-            string layerName = layerIndex == 0 ? "Base Layer" : "Layer " + layerIndex;
-            return new AnimatorStateInfo(StringToHash(name), StringToHash(layerName + "." + name));
+            int hash;
+            _states.TryGetValue(layerIndex, out hash);
+            return new AnimatorStateInfo(hash);
         }
 
         public T GetBehaviour<T>() where T : StateMachineBehaviour
@@ -117,22 +114,15 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>
-    /// The state an Animator layer is in. As in Unity, nameHash hashes the layer-qualified
-    /// name ("Base Layer.Run"), shortNameHash the state's own name ("Run").
-    /// </summary>
+    /// <summary>The state an Animator layer is in: the hash of the state's own name, as Unity's shortNameHash.</summary>
     public struct AnimatorStateInfo
     {
         private readonly int _shortNameHash;
-        private readonly int _fullPathHash;
 
-        internal AnimatorStateInfo(int shortNameHash, int fullPathHash)
+        internal AnimatorStateInfo(int shortNameHash)
         {
             _shortNameHash = shortNameHash;
-            _fullPathHash = fullPathHash;
         }
-
-        public int nameHash { get { return _fullPathHash; } }
 
         public int shortNameHash { get { return _shortNameHash; } }
     }
