@@ -9,7 +9,7 @@ using BranoRix.Utilities;
 using PathologicalGames;
 using RalraRix.Data;
 using RalraRix.UI;
-using TBImportJSON;
+using XUPorterJSON;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,4 +1,4 @@
-// Stand-in for the TBImportJSON MiniJSON plugin (jsonEncode/jsonDecode); the JSON work is handed on to System.Text.Json.
+// Stand-in for the XUPorterJSON MiniJSON plugin (jsonEncode/jsonDecode); the JSON work is handed on to System.Text.Json.
 using System.Collections;
 using System.Globalization;
 using System.IO;
@@ -6,7 +6,7 @@ using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 
-namespace TBImportJSON
+namespace XUPorterJSON
 {
     /// <summary>
     /// Converts between JSON text and Hashtable (objects), ArrayList (arrays), string, double, bool

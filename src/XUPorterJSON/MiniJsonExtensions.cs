@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 
-namespace TBImportJSON
+namespace XUPorterJSON
 {
 	/// <summary>
 	/// Thin wrappers over MiniJSON; the decode helpers return null when the JSON root is not of the
