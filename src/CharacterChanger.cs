@@ -38,7 +38,7 @@ public class CharacterChanger : MonoBehaviour, IDragHandler
             // With no prefab, no accessories or colours are applied.
             if (model == null) { Logger.Log(Logger.Channel.Pasi, "Prefab could not be loaded"); return; }
 
-            currentModel = (GameObject) Instantiate(model, this.transform.position, Quaternion.identity);
+            currentModel = Instantiate(model, this.transform.position, Quaternion.identity);
             // Parenting to this object lets OnDrag turn the model by rotating this transform. The
             // world position from Instantiate is kept.
             currentModel.transform.SetParent(this.transform);
@@ -126,7 +126,7 @@ public class CharacterChanger : MonoBehaviour, IDragHandler
         if (!prefab) { Logger.Log(Logger.Channel.Pasi, "Prefab is null: " + pathName); return;}
         if(trans == null) { Logger.Log(Logger.Channel.Pasi, "transform not found"); return; }
 
-        GameObject inst = (GameObject)Instantiate(prefab, trans.position, Quaternion.identity);
+        GameObject inst = Instantiate(prefab, trans.position, Quaternion.identity);
         inst.transform.SetParent(trans);
         // Zero local position and rotation put the accessory exactly on the bone, so it follows
         // the bone's movement.

@@ -52,7 +52,7 @@ public class LeaderBoardWindow : MonoBehaviour {
 			// e.g. 10 rows from 9 clones.
 			for (int i=0;i<NoResults-1;i++)
             {
-				var slot = (GameObject)Instantiate(slotPrefab);
+				var slot = Instantiate(slotPrefab);
                 slot.transform.SetParent(_content);
                 // Resets scale because reparenting without a false flag can alter it to keep world
                 // size.
@@ -80,7 +80,7 @@ public class LeaderBoardWindow : MonoBehaviour {
             // The reply is keyed "PLACE1", "PLACE2" and so on, so rows are read by place, not by
             // array index.
             string key = "PLACE" + (i + 1);
-            string name = (string)json[key]["PLAYER"];
+            string name = json[key]["PLAYER"];
             if (name == string.Empty)
             {
                 name = "Unspecified";
