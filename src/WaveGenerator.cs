@@ -39,12 +39,12 @@ public class WaveGenerator
     }
 
     //Generate a wave
-    public List<WaveData> GenerateWave(uint girlgeneration)
+    public List<WaveData> GenerateWave(uint generationIndex)
     {
         List<WaveData> retList = new List<WaveData>();
         // Generation is one-based from here on, so Log(generation) is never Log(0); generation 1
         // gives a log term of 0.
-        uint generation = girlgeneration + 1;
+        uint generation = generationIndex + 1;
 
         //Adjust the parameters according to difficulty / generation
         int MegaQuakeBase = (int)generation / 10;
