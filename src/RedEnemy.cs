@@ -201,7 +201,7 @@ public class RedEnemy : EnemyBehavior
         myLeader = null;
         IsLeader = true;
         slaves.Clear();
-        bool xG = Random.Range(0, 2) == 0;
+        bool startGoingUp = Random.Range(0, 2) == 0;
         for (int i = 0; i < newSlaves.Count; ++i)
         {
             if (newSlaves[i] == null)
@@ -212,7 +212,7 @@ public class RedEnemy : EnemyBehavior
             // check in Update.
             newSlaves[i].transform.position = transform.position;
             // All followers share one starting wave direction, so a new chain begins in phase.
-            newSlaves[i].GoingUp = xG;
+            newSlaves[i].GoingUp = startGoingUp;
             // Clearing old samples keeps a previous chain's wave from replaying in the new one.
             newSlaves[i].MyPrevOscillation.Clear();
         }
