@@ -12,7 +12,7 @@ public class Circle : EffectBase
         Vector3 calced = p.CurrentLinearVelocity;
         // Turns the velocity RotSpeed degrees per second about Y, one full circle per second by
         // default.
-        calced = Quaternion.AngleAxis((float)(ClockWise ? RotSpeed : -RotSpeed) * Time.deltaTime, Vector3.up) * calced;
+        calced = Quaternion.AngleAxis((ClockWise ? RotSpeed : -RotSpeed) * Time.deltaTime, Vector3.up) * calced;
         return calced;
     }
 }

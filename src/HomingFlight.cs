@@ -71,7 +71,7 @@ public class HomingFlight : EffectBase
         dir.Normalize();
 
         // Level 10 and above turns 180 degrees per second; level 1 turns 18.
-        float lvlHoming = Mathf.Clamp01((float)Level / 10.0f);
+        float lvlHoming = Mathf.Clamp01(Level / 10.0f);
 
         // Only the direction turns; the ground speed is kept.
         calced = Vector3.RotateTowards(calced.normalized, dir, lvlHoming * 180 * Mathf.Deg2Rad * Time.deltaTime, 0.0f) * calcedMag;

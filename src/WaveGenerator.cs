@@ -281,7 +281,7 @@ public class WaveGenerator
         d.Level = 1 + (int)generation / 10;
         //Map from enum to enemy id...
         d.EnemyID = TypeToId(e);
-        d.SpawnAngle = (float)twister.NextUInt32(0, 360);
+        d.SpawnAngle = twister.NextUInt32(0, 360);
 
         //Randomize distance based on enemy type...
         if (e == Enemies.Long || e == Enemies.ReallyLong || e == Enemies.ReallyReallyLong)
