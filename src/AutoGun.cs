@@ -28,7 +28,7 @@ public class AutoGun : Slimegun
         }
         else
         {
-            delay = 0.33333334f;
+            delay = 1.0f / 3.0f;
         }
     }
 
