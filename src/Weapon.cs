@@ -44,7 +44,7 @@ public class Weapon
         get { return _bulletOrigin; }
     }
     /// <summary>
-    /// The CharacterBehavior that is using this weapon
+    /// The ActorBehavior that is using this weapon
     /// </summary>
     public ActorBehavior Owner { get; protected set; }
 
