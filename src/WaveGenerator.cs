@@ -39,12 +39,12 @@ public class WaveGenerator
     }
 
     //Generate a wave
-    public List<WaveData> GenerateWave(uint girlgeneration)
+    public List<WaveData> GenerateWave(uint generationIndex)
     {
         List<WaveData> retList = new List<WaveData>();
         // Generation is one-based from here on, so Log(generation) is never Log(0); generation 1
         // gives a log term of 0.
-        uint generation = girlgeneration + 1;
+        uint generation = generationIndex + 1;
 
         //Adjust the parameters according to difficulty / generation
         int MegaQuakeBase = (int)generation / 10;
@@ -281,7 +281,7 @@ public class WaveGenerator
         d.Level = 1 + (int)generation / 10;
         //Map from enum to enemy id...
         d.EnemyID = TypeToId(e);
-        d.SpawnAngle = (float)twister.NextUInt32(0, 360);
+        d.SpawnAngle = twister.NextUInt32(0, 360);
 
         //Randomize distance based on enemy type...
         if (e == Enemies.Long || e == Enemies.ReallyLong || e == Enemies.ReallyReallyLong)
