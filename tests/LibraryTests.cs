@@ -308,8 +308,8 @@ public class LibraryTests : GameTestBase
 
         // Resize: the child's size plus the added size.
         ResizeBasedOnChild resize = Make<RectTransform>("Box").gameObject.AddComponent<ResizeBasedOnChild>();
-        resize.dodo = Make<RectTransform>("Child", resize.transform);
-        resize.dodo.sizeDelta = new Vector2(200, 80);
+        resize.child = Make<RectTransform>("Child", resize.transform);
+        resize.child.sizeDelta = new Vector2(200, 80);
         resize.SizeDt = new Vector2(20, 10);
         resize.gameObject.SendMessage("Resize");
         Assert.Equal(new Vector2(220, 90), ((RectTransform)resize.transform).sizeDelta);

@@ -15,7 +15,7 @@ namespace RalraRix.UI
 	    /// Rect reference.
 	    /// </summary>
 	    //*************************************************************************
-	    public RectTransform dodo;
+	    public RectTransform child;
 
 	    //*************************************************************************
 	    /// <summary>
@@ -33,9 +33,9 @@ namespace RalraRix.UI
 		private void Resize()
 		{
 			// Calculate new width and height
-			float newwidth = dodo.rect.width + this.SizeDt.x;
-			// The result is dodo's size plus SizeDt, e.g. 200x80 plus (20, 10) gives 220x90.
-			float newheight = dodo.rect.height + this.SizeDt.y;
+			float newwidth = child.rect.width + this.SizeDt.x;
+			// The result is child's size plus SizeDt, e.g. 200x80 plus (20, 10) gives 220x90.
+			float newheight = child.rect.height + this.SizeDt.y;
 			
 			// Setting the size
 			RectTransform me = (RectTransform)transform;
