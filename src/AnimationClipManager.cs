@@ -57,25 +57,25 @@ public class AnimationClipManager {
 			clip.name == "Gallop Jump" || 
 			clip.name == "Gallop Jump Fail")
 		{
-			AnimationEvent jumpevent = new AnimationEvent();
-			jumpevent.time = clip.length * 0.2f; // The jump starts 20% into the clip.
-			jumpevent.functionName = "AnimationCustom";
-			jumpevent.stringParameter = "JumpInAir";
-			clip.AddEvent(jumpevent);
+			AnimationEvent jumpEvent = new AnimationEvent();
+			jumpEvent.time = clip.length * 0.2f; // The jump starts 20% into the clip.
+			jumpEvent.functionName = "AnimationCustom";
+			jumpEvent.stringParameter = "JumpInAir";
+			clip.AddEvent(jumpEvent);
 		}
 		// The end and start events sit at 95% and 5% and not at the exact bounds. For a 2 s clip
 		// that is 1.9 s and 0.1 s.
-		AnimationEvent evt = new AnimationEvent(); // clip end
-		evt.time = clip.length*0.95f;
-		evt.functionName = "AnimationLastFrame";
-		evt.stringParameter = clip.name;
-		clip.AddEvent(evt);
+		AnimationEvent endEvent = new AnimationEvent(); // clip end
+		endEvent.time = clip.length*0.95f;
+		endEvent.functionName = "AnimationLastFrame";
+		endEvent.stringParameter = clip.name;
+		clip.AddEvent(endEvent);
 
-		AnimationEvent evta = new AnimationEvent(); // clip start
-		evta.time = 0f + clip.length*0.05f;
-		evta.functionName = "AnimationFirstFrame";
-		evta.stringParameter = clip.name;
-		clip.AddEvent(evta);
+		AnimationEvent startEvent = new AnimationEvent(); // clip start
+		startEvent.time = 0f + clip.length*0.05f;
+		startEvent.functionName = "AnimationFirstFrame";
+		startEvent.stringParameter = clip.name;
+		clip.AddEvent(startEvent);
 	}
 
 }

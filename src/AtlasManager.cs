@@ -29,14 +29,14 @@ public class AtlasManager {
 	
 	public Sprite GetSprite(string atlas, string spritename)
 	{
-		SpriteAtlas thePackage = GetAtlas(atlas);
-		if(thePackage == null)
+		SpriteAtlas spriteAtlas = GetAtlas(atlas);
+		if(spriteAtlas == null)
 			return null;
 		
-		Sprite theS = thePackage.GetIcon(spritename);
-		if(null == theS)
+		Sprite sprite = spriteAtlas.GetIcon(spritename);
+		if(null == sprite)
 			Logger.LogWarning(Logger.Channel.UI, "Could not load image "+spritename + " on atlas " + atlas);
 		// The icon is looked up a second time here, so the result is the same as the check above.
-		return thePackage.GetIcon(spritename);
+		return spriteAtlas.GetIcon(spritename);
 	}
 }

@@ -219,13 +219,13 @@ public class SoundManager : MonoBehaviour {
         // included.
         get {
 
-            List<string> Hooks = new List<string>();
+            List<string> categories = new List<string>();
 
             for (int i=0; i < _soundCollections.Count; i++) {
-                Hooks.Add(_soundCollections[i]._category);
+                categories.Add(_soundCollections[i]._category);
             }
 
-            return Hooks;
+            return categories;
         }
     }
 

@@ -43,18 +43,18 @@ public class TimeTracking
 	}
 
 	public void LoadProperties() {
-		string xmlFilePath = Path.Combine(Application.persistentDataPath, "TimeData.txt");
+		string filePath = Path.Combine(Application.persistentDataPath, "TimeData.txt");
 
 		DAO dao = new DAO();
-		MiniJSON.JSON xmlObjectFromFile = new MiniJSON.JSON();
+		MiniJSON.JSON jsonFromFile = new MiniJSON.JSON();
 
 		PropertyMap data = null;
 		// If loading fails or the payload is empty, the current properties are kept unchanged.
-		if (dao.LoadJSONObject(xmlFilePath, out xmlObjectFromFile))
+		if (dao.LoadJSONObject(filePath, out jsonFromFile))
 		{	
-			if (xmlObjectFromFile.serialized.Length > 0)
+			if (jsonFromFile.serialized.Length > 0)
 			{
-				data = (PropertyMap)xmlObjectFromFile;
+				data = (PropertyMap)jsonFromFile;
 			}			
 			if (data != null)
 			{
@@ -76,9 +76,9 @@ public class TimeTracking
 		string saveLocation = Path.Combine(Application.persistentDataPath, "TimeData.txt");
 
 		RalraRix.Data.DAO dao = new RalraRix.Data.DAO();
-		MiniJSON.JSON xmlObject = new MiniJSON.JSON();
-		xmlObject = (MiniJSON.JSON)_timeProperties;
-		if (dao.SaveJSONString(saveLocation, xmlObject.serialized))
+		MiniJSON.JSON json = new MiniJSON.JSON();
+		json = (MiniJSON.JSON)_timeProperties;
+		if (dao.SaveJSONString(saveLocation, json.serialized))
 		{
 			Debug.Log("<color=Green>Game Saved</color>");
 		}

@@ -80,12 +80,12 @@ public class UIManager : MonoBehaviour {
     /// <summary>
     /// Returns default(T) both for an unknown name and for a window without a T component.
     /// </summary>
-    public  T GetWindow<T>(string fieldName) 
+    public  T GetWindow<T>(string windowName) 
     {
 
-        if (_windowDic.ContainsKey(fieldName))
+        if (_windowDic.ContainsKey(windowName))
         {
-            WindowBase w = _windowDic[fieldName];
+            WindowBase w = _windowDic[windowName];
             T c = w.GetComponent<T>();
 
             if(c!=null)

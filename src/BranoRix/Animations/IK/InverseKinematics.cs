@@ -195,23 +195,23 @@ namespace BranoRix.Animations.IK {
 		}
 		#endregion
 		private void Calc() {
-			int MaxIterations = 0, maxIterations = 1;
+			int iteration = 0, maxIterations = 1;
 			if (NextStep)
 			{
 				NextStep = false;
-				for(MaxIterations = 0; MaxIterations < maxIterations; MaxIterations++)
+				for(iteration = 0; iteration < maxIterations; iteration++)
 				{
 					CCD.CCDResult result = CCD.IterateStep(Bones, cachedContraints, Target.position, currentBone);
 					switch (result)
 					{
 					case CCD.CCDResult.Failure:
-						Logger.Log(Logger.Channel.Dralator, "No solution in "+MaxIterations);
+						Logger.Log(Logger.Channel.Dralator, "No solution in "+iteration);
 						break;
 					case CCD.CCDResult.Processing:
-						MaxIterations++;
+						iteration++;
 						continue;
 					case CCD.CCDResult.Success:
-						Logger.Log(Logger.Channel.Dralator, "Success in "+MaxIterations);
+						Logger.Log(Logger.Channel.Dralator, "Success in "+iteration);
 						return;
 					}
 				}
