@@ -155,7 +155,7 @@ public class SoundManager : MonoBehaviour {
                     return null;
                 }
 
-                GameObject Inst = (GameObject)GameObject.Instantiate(Prefab);
+                GameObject Inst = GameObject.Instantiate(Prefab);
                 Inst.SetActive(true);
 
                 s_Instance = Inst.GetComponent<SoundManager>();
@@ -178,7 +178,7 @@ public class SoundManager : MonoBehaviour {
                 }
 
                 // Instance
-                GameObject Inst = (GameObject)GameObject.Instantiate(Prefab);
+                GameObject Inst = GameObject.Instantiate(Prefab);
                 Inst.SetActive(true);
                 s_PoolInstance = Inst;
             }

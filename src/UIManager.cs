@@ -42,7 +42,7 @@ public class UIManager : MonoBehaviour {
 
         if (go)
         {
-            go = Instantiate(go) as GameObject;
+            go = Instantiate(go);
         }
 
         if (go == null)

@@ -100,12 +100,12 @@ namespace BranoRix.Animations.IK {
 				// Correct axis rotation to meet constraints	
 				if(limitAngle >= max)
 				{
-					Logger.Log(Logger.Channel.Dralator, "Current Angle for axis "+axis+" is "+angCurStep.ToString("0.0000").ToString()+" limit is "+min.ToString("0.0000")+" "+max.ToString("0.0000").ToString()+"Adding rotation "+(max-angCurStep));
+					Logger.Log(Logger.Channel.Dralator, "Current Angle for axis "+axis+" is "+angCurStep.ToString("0.0000")+" limit is "+min.ToString("0.0000")+" "+max.ToString("0.0000")+"Adding rotation "+(max-angCurStep));
 					return Quaternion.AngleAxis((max-angCurStep),rotAxis);
 				}
 				else if(limitAngle <= min)
 				{
-					Logger.Log(Logger.Channel.Dralator, "Current Angle for axis "+axis+" is "+angCurStep.ToString("0.0000").ToString()+" limit is "+min.ToString("0.0000")+" "+max.ToString("0.0000").ToString()+"Adding rotation "+(min-angCurStep));
+					Logger.Log(Logger.Channel.Dralator, "Current Angle for axis "+axis+" is "+angCurStep.ToString("0.0000")+" limit is "+min.ToString("0.0000")+" "+max.ToString("0.0000")+"Adding rotation "+(min-angCurStep));
 					return Quaternion.AngleAxis((min-angCurStep),rotAxis);
 				}
 				else
