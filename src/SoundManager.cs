@@ -314,9 +314,7 @@ public class SoundManager : MonoBehaviour {
         }
 
         /* RETRIEVE THE CLIP */
-        AudioClip ac = Sc.Clip(sd);
-
-        return ac;
+        return Sc.Clip(sd);
     }
 
     /* PLAYS A CLIP */

@@ -46,7 +46,7 @@ public class TimeTracking
 		string filePath = Path.Combine(Application.persistentDataPath, "TimeData.txt");
 
 		DAO dao = new DAO();
-		MiniJSON.JSON jsonFromFile = new MiniJSON.JSON();
+		MiniJSON.JSON jsonFromFile;
 
 		PropertyMap data = null;
 		// If loading fails or the payload is empty, the current properties are kept unchanged.
@@ -76,8 +76,7 @@ public class TimeTracking
 		string saveLocation = Path.Combine(Application.persistentDataPath, "TimeData.txt");
 
 		RalraRix.Data.DAO dao = new RalraRix.Data.DAO();
-		MiniJSON.JSON json = new MiniJSON.JSON();
-		json = (MiniJSON.JSON)_timeProperties;
+		MiniJSON.JSON json = (MiniJSON.JSON)_timeProperties;
 		if (dao.SaveJSONString(saveLocation, json.serialized))
 		{
 			Debug.Log("<color=Green>Game Saved</color>");

@@ -148,7 +148,6 @@ namespace RalraRix.Data
                // can open the file.
                File.Create(FilePath).Close();
            }
-           string content = data;
 
 
            // Replaces the whole file content. Write errors are not caught, so true only means the
@@ -156,7 +155,7 @@ namespace RalraRix.Data
            using (StreamWriter writer = new StreamWriter(FilePath))
            {
              
-               writer.Write(content);
+               writer.Write(data);
                writer.Close();
            }
 
@@ -171,11 +170,9 @@ namespace RalraRix.Data
                 File.Create(FilePath).Close();
             }
 
-            string content = data;
-
             using (StreamWriter writer = new StreamWriter(FilePath))
             {  
-                writer.Write(content);
+                writer.Write(data);
                 writer.Close();
             }
 

@@ -44,8 +44,7 @@ namespace BranoRix.Animations.IK {
 			}
 			bool step = false;
 
-			int i = bone;
-			Transform cBone = Bones[i];
+			Transform cBone = Bones[bone];
 			Transform eff = Bones[Bones.Count - 1];
 
 			Vector3 p1 = eff.position - cBone.position;
