@@ -15,8 +15,8 @@ public class HexTileMap : MonoBehaviour
     public GameObject HexTreasurePrefab;
     public GameObject HexOpenPrefab;
 
-    public HexTileMap.OnEmptyPressed OnEmptyPressedEvent;
-    public HexTileMap.OnTilePressed OnTilePressedEvent;
+    public OnEmptyPressed OnEmptyPressedEvent;
+    public OnTilePressed OnTilePressedEvent;
 
     public int Tier = 1;
 
@@ -323,7 +323,7 @@ public class HexTileMap : MonoBehaviour
         HexNode start = Hexes[keys[UnityEngine.Random.Range(0, keys.Count)]];
         start.TileType = HexNode.Type.Start;
 
-        System.Collections.Generic.IEnumerable<HexNode> circle = Range(start, 3);
+        IEnumerable<HexNode> circle = Range(start, 3);
 
         foreach (HexNode hex in circle)
         {

@@ -27,11 +27,11 @@ public class ResultsWindow : MonoBehaviour
 
   private void Awake()
   {
-    _score = BranoRix.Utilities.FindUtilities.SearchHierarchyForComponent<Text>(this.transform, "Score");
-    _wave = BranoRix.Utilities.FindUtilities.SearchHierarchyForComponent<Text>(this.transform, "Wave");
-    _rank = BranoRix.Utilities.FindUtilities.SearchHierarchyForComponent<Text>(this.transform, "RankLabel");
-    _resultsLabel = BranoRix.Utilities.FindUtilities.SearchHierarchyForComponent<Text>(this.transform, "ResultsLabel");
-    _menuBtn = BranoRix.Utilities.FindUtilities.SearchHierarchyForComponent<Button>(this.transform, "MainMenu");
+    _score = FindUtilities.SearchHierarchyForComponent<Text>(this.transform, "Score");
+    _wave = FindUtilities.SearchHierarchyForComponent<Text>(this.transform, "Wave");
+    _rank = FindUtilities.SearchHierarchyForComponent<Text>(this.transform, "RankLabel");
+    _resultsLabel = FindUtilities.SearchHierarchyForComponent<Text>(this.transform, "ResultsLabel");
+    _menuBtn = FindUtilities.SearchHierarchyForComponent<Button>(this.transform, "MainMenu");
     _retryBtn = FindUtilities.SearchHierarchyForComponent<Button>(this.transform, "Retry");
     _menuBtn.onClick.AddListener(() => BackToMenu());
     _retryBtn.onClick.AddListener(() => RetryPressed());

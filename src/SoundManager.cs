@@ -378,7 +378,7 @@ public class SoundManager : MonoBehaviour {
         GameObject Instance = null;
 
         /* CREATE NEW (SPAWN) */
-        Transform t = PathologicalGames.PoolManager.Pools[_audioSourcePool].Spawn(_LoopingAudiosourcePrefab);
+        Transform t = PoolManager.Pools[_audioSourcePool].Spawn(_LoopingAudiosourcePrefab);
         // A null spawn is treated as the pool's limit being reached.
         if (null == t) {
             Debug.LogError("Maximum number of looping audio sources reached");
@@ -436,7 +436,7 @@ public class SoundManager : MonoBehaviour {
 
         // Moved back under the pool's group first, so the despawned source no longer follows or
         // dies with its former parent.
-        instance.transform.parent = PathologicalGames.PoolManager.Pools[_audioSourcePool].group;
-        PathologicalGames.PoolManager.Pools[_audioSourcePool].Despawn(instance.transform);
+        instance.transform.parent = PoolManager.Pools[_audioSourcePool].group;
+        PoolManager.Pools[_audioSourcePool].Despawn(instance.transform);
     }
 }

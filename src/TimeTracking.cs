@@ -75,7 +75,7 @@ public class TimeTracking
 		}
 		string saveLocation = Path.Combine(Application.persistentDataPath, "TimeData.txt");
 
-		RalraRix.Data.DAO dao = new RalraRix.Data.DAO();
+		DAO dao = new DAO();
 		MiniJSON.JSON json = (MiniJSON.JSON)_timeProperties;
 		if (dao.SaveJSONString(saveLocation, json.serialized))
 		{

@@ -10,7 +10,7 @@ public class UIManager : MonoBehaviour {
 
     private Dictionary<string, WindowBase> _windowDic = new Dictionary<string, WindowBase>();
 
-    private List<RalraRix.UI.WindowBase> _windowList = new List<RalraRix.UI.WindowBase>();
+    private List<WindowBase> _windowList = new List<WindowBase>();
 
     public Dictionary<string, WindowBase> WindowDic
     {
