@@ -155,7 +155,7 @@ public class SoundManager : MonoBehaviour {
                     return null;
                 }
 
-                GameObject Inst = (GameObject)GameObject.Instantiate(Prefab);
+                GameObject Inst = GameObject.Instantiate(Prefab);
                 Inst.SetActive(true);
 
                 s_Instance = Inst.GetComponent<SoundManager>();
@@ -178,7 +178,7 @@ public class SoundManager : MonoBehaviour {
                 }
 
                 // Instance
-                GameObject Inst = (GameObject)GameObject.Instantiate(Prefab);
+                GameObject Inst = GameObject.Instantiate(Prefab);
                 Inst.SetActive(true);
                 s_PoolInstance = Inst;
             }
@@ -219,13 +219,13 @@ public class SoundManager : MonoBehaviour {
         // included.
         get {
 
-            List<string> Hooks = new List<string>();
+            List<string> categories = new List<string>();
 
             for (int i=0; i < _soundCollections.Count; i++) {
-                Hooks.Add(_soundCollections[i]._category);
+                categories.Add(_soundCollections[i]._category);
             }
 
-            return Hooks;
+            return categories;
         }
     }
 
@@ -314,9 +314,7 @@ public class SoundManager : MonoBehaviour {
         }
 
         /* RETRIEVE THE CLIP */
-        AudioClip ac = Sc.Clip(sd);
-
-        return ac;
+        return Sc.Clip(sd);
     }
 
     /* PLAYS A CLIP */
@@ -380,7 +378,7 @@ public class SoundManager : MonoBehaviour {
         GameObject Instance = null;
 
         /* CREATE NEW (SPAWN) */
-        Transform t = PathologicalGames.PoolManager.Pools[_audioSourcePool].Spawn(_LoopingAudiosourcePrefab);
+        Transform t = PoolManager.Pools[_audioSourcePool].Spawn(_LoopingAudiosourcePrefab);
         // A null spawn is treated as the pool's limit being reached.
         if (null == t) {
             Debug.LogError("Maximum number of looping audio sources reached");
@@ -438,7 +436,7 @@ public class SoundManager : MonoBehaviour {
 
         // Moved back under the pool's group first, so the despawned source no longer follows or
         // dies with its former parent.
-        instance.transform.parent = PathologicalGames.PoolManager.Pools[_audioSourcePool].group;
-        PathologicalGames.PoolManager.Pools[_audioSourcePool].Despawn(instance.transform);
+        instance.transform.parent = PoolManager.Pools[_audioSourcePool].group;
+        PoolManager.Pools[_audioSourcePool].Despawn(instance.transform);
     }
 }

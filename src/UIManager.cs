@@ -10,7 +10,7 @@ public class UIManager : MonoBehaviour {
 
     private Dictionary<string, WindowBase> _windowDic = new Dictionary<string, WindowBase>();
 
-    private List<RalraRix.UI.WindowBase> _windowList = new List<RalraRix.UI.WindowBase>();
+    private List<WindowBase> _windowList = new List<WindowBase>();
 
     public Dictionary<string, WindowBase> WindowDic
     {
@@ -42,7 +42,7 @@ public class UIManager : MonoBehaviour {
 
         if (go)
         {
-            go = Instantiate(go) as GameObject;
+            go = Instantiate(go);
         }
 
         if (go == null)
@@ -80,12 +80,12 @@ public class UIManager : MonoBehaviour {
     /// <summary>
     /// Returns default(T) both for an unknown name and for a window without a T component.
     /// </summary>
-    public  T GetWindow<T>(string fieldName) 
+    public  T GetWindow<T>(string windowName) 
     {
 
-        if (_windowDic.ContainsKey(fieldName))
+        if (_windowDic.ContainsKey(windowName))
         {
-            WindowBase w = _windowDic[fieldName];
+            WindowBase w = _windowDic[windowName];
             T c = w.GetComponent<T>();
 
             if(c!=null)
