@@ -1,4 +1,4 @@
-// The start's console host: the commands of the start (DESIGN.md), each acting on the running scene and then stepping a frame.
+// The start's console host: the commands of the start (README), each acting on the running scene and then stepping a frame.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

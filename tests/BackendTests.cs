@@ -9,11 +9,11 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// JOBS B1-B4 and M9: DataTransfer as the game uses it, against the server stand-in on a free local port.
+/// DataTransfer as the game uses it, against the server stand-in on a free local port.
 /// </summary>
 public class BackendTests : GameTestBase
 {
-    // SPEC 4.1: IV 01..08, {"CODE":"42"}.
+    // A known frame: IV 01..08, {"CODE":"42"}.
     const string Vector = "wOtaXKImAQIDBAUGBwg=/JOUpCMGxZbaJw==";
 
     readonly GameServer _server = new GameServer("127.0.0.1:0");

@@ -9,7 +9,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// JOBS G1-G13: the game scene as the host builds it, reached from the menu's map window or loaded
+/// The game scene as the host builds it, reached from the menu's map window or loaded
 /// with a save, driven with the host's commands and read back from the screen and the save.
 /// </summary>
 public class GameSceneTests : GameTestBase

@@ -16,7 +16,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The library parts that no scene starts (JOBS L2-L10), each through its own public calls.
+/// The library parts that no scene starts, each through its own public calls.
 /// </summary>
 public class LibraryTests : GameTestBase
 {

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The menu's jobs (JOBS.md M1–M8, M10–M14), driven through the host as a player drives the start:
+/// The menu's jobs, driven through the host as a player drives the start:
 /// clicks, typed text, sliders, keys and frames; read back from the screen, the save and the backend.
 /// </summary>
 public class MenuTests : GameTestBase
