@@ -145,7 +145,7 @@ public class GameSession : MonoBehaviour, IObserver<PlayerEventArgs>, ISubject<G
     {
         yield return new WaitForSeconds (1.0f);
         GameObject tutorialPrefab = (GameObject)Resources.Load("Tutorial/Tutorial_1");
-        GameObject tut = Instantiate(tutorialPrefab)as GameObject;
+        GameObject tut = Instantiate(tutorialPrefab);
 
         if (tut != null)
         {
@@ -235,7 +235,7 @@ public class GameSession : MonoBehaviour, IObserver<PlayerEventArgs>, ISubject<G
             prefab = (GameObject)Resources.Load("Characters/DefaultBlobsy");
         }
 
-        GameObject playerGO = (GameObject)Instantiate(prefab);
+        GameObject playerGO = Instantiate(prefab);
         _player = playerGO.GetComponent<PlayerBehavior>();
         _player.SetCharacter(selectedmap);
 
@@ -397,7 +397,7 @@ public class GameSession : MonoBehaviour, IObserver<PlayerEventArgs>, ISubject<G
             	    upgradespawn.Normalize();
             	    upgradespawn *= UnityEngine.Random.Range(2.0f, 10.0f);
             	    upgradespawn.y = 10;
-            	    GameObject upgrade = (GameObject)Instantiate(UpgradePrefabs[poweruphand], upgradespawn, Quaternion.identity);
+            	    GameObject upgrade = Instantiate(UpgradePrefabs[poweruphand], upgradespawn, Quaternion.identity);
                     Bonus += UnityEngine.Random.Range(10, 20);
                 }
             }
